@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using System.IO;
+
+namespace SolriLix.Parse {
+    class Links {
+
+        /// <summary>
+        /// Gets the relative path from absolute and base paths.
+        /// </summary>
+        /// <param name="pathBase">The directory path to make relative to.</param>
+        /// <param name="pathAbsolute">The absolute path to convert.</param>
+        public static string GetRelativePath (string pathBase, string pathAbsolute) {
+            if(pathAbsolute == null || pathAbsolute.Length == 0) {
+                return null;
+            }
+            // The names are swapped: this Uri is built from pathBase and the next from
+            // pathAbsolute, so the result is relative to pathBase as documented.
+            Uri pathAbsoluteUri = new Uri(pathBase);
+            Uri pathBaseUri = new Uri(pathAbsolute);
+            // MakeRelativeUri resolves against the base's directory. A base of C:\a\b.txt with a
+            // target of C:\a\c\d.txt gives c/d.txt, with forward slashes.
+            Uri relativeUri = pathAbsoluteUri.MakeRelativeUri(pathBaseUri);
+            // Undoes percent-escaping so that spaces and non-ASCII names come back as written.
+            string relativePath = Uri.UnescapeDataString(relativeUri.ToString());
+            return relativePath;
+        }
+
+        /// <summary>
+        /// Gets the absolute path from relative and base paths.
+        /// </summary>
+        /// <param name="pathBase">The directory path to make relative to.</param>
+        /// <param name="pathRelative">The relative path to convert.</param>
+        public static string GetAbsolutePath (string pathBase, string pathRelative) {
+            // An empty or null relative path gives null, not the base directory.
+            if(pathRelative == null || pathRelative.Length == 0) {
+                return null;
+            }
+            // pathBase is taken as a file path: only its directory is combined. Then GetFullPath
+            // resolves ".." segments, so C:\a\b.txt with ..\c.txt gives C:\c.txt.
+            string absolutePath = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(pathBase), pathRelative));
+            return absolutePath;
+        }
+
+    }
+}
