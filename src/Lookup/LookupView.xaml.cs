@@ -2,7 +2,7 @@ using SolriLix.Contracts;
 using SolriLix.History;
 using SolriLix.Properties;
 using SolriLix.Series;
-using SolriLix.Series.HowellTools;
+using static SolriLix.Series.HowellTools;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using SolriLix.Contracts;
 using SolriLix.Lists;
-using SolriLix.Utils;
 
 namespace SolriLix.Parse
 {

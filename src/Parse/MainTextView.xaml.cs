@@ -288,7 +288,7 @@ namespace SolriLix.Parse {
 					return null;
 				}
 				switch (dlg.searchMode) {
-					case DlgMissingDocument.SearchModes.Explorer:
+					case DlgMissingDocument.SearchModes.Computer:
 						return GetMediaFile(pathMedia);
 					case DlgMissingDocument.SearchModes.Internet:
 						Process.Start(url);

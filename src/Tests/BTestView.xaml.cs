@@ -87,7 +87,7 @@ namespace SolriLix.Tests
                     break;
             }
 
-            ReferenceWord reference = Model.RefWord;
+            string reference = Model.RefWord;
 
             ListChoices.Visibility = Visibility.Hidden;
             CorrectAnswer.Visibility = Visibility.Visible;

@@ -1,4 +1,3 @@
-using Prism.Regions;
 using SolriLix.Contracts;
 using SolriLix.Ratings;
 using SolriLix.Report;

@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using NsSearch;
 using SolriLix.Contracts;
 using SolriLix.Dictionaries;
 using SolriLix.Dictionaries.NsCEDICT;
@@ -228,9 +227,9 @@ namespace SolriLix.Dictionaries.NsCFacil
         {
             switch (App.VersionType)
             {
-                case VersionTypes.Checkout:
+                case VersionTypes.Debug:
                 case VersionTypes.Release:
-                    // Checkout and Release read data from the user's Documents folder. Install
+                    // Debug and Release read data from the user's Documents folder. Install
                     // reads from the common application data folder, under the install folder
                     // name.
                     return Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\" + Properties.Settings.Default.DirCFacilDebug;
@@ -243,7 +242,7 @@ namespace SolriLix.Dictionaries.NsCFacil
         /// <summary>
         /// Returns Install unless the publisher's registry marker is present. When it is present,
         /// returns Install only when running from the registered SolriLix InstallDir, otherwise
-        /// Release. Checkout is never returned here.
+        /// Release. Debug is never returned here.
         /// </summary>
         private static VersionTypes GetVersionType()
         {
@@ -377,7 +376,7 @@ namespace SolriLix.Dictionaries.NsCFacil
         // Retourne les crédits du dictionnaire
         public string GetCredits()
         {
-            return XamlWriter.Save(new Credits());
+            return XamlWriter.Save(new NsCEDICT.Credits());
         }
 
 
@@ -1328,11 +1327,11 @@ namespace SolriLix.Dictionaries.NsCFacil
 
         private string GetUrl(string urlTest, string urlReal)
         {
-            // Checkout and Release always use the local test server. An install uses it only when
+            // Debug and Release always use the local test server. An install uses it only when
             // the registry marker is set and the program runs outside the registered InstallDir.
             switch (App.VersionType)
             {
-                case VersionTypes.Checkout:
+                case VersionTypes.Debug:
                 case VersionTypes.Release:
                     return urlTest;
                 case VersionTypes.Install:
