@@ -216,6 +216,9 @@ namespace SolriLix.Tests
                     case 2:
                         --NYellow;
                         break;
+                    case 3:
+                        --NRed;
+                        break;
                 }
 
                 switch (score)
