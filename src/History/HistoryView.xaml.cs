@@ -70,9 +70,10 @@ namespace SolriLix.History
                 count = m_countMax;
             }
 
-            // Ids collected across all history items and dictionaries, so an entry reached by
-            // several words appears once, under its first and newest lookup.
-            HashSet<int> set = new HashSet<int>();
+            // Ids are per dictionary, so each is kept with its dictionary's position, across all
+            // history items: an entry reached by several words appears once, under its first and
+            // newest lookup.
+            HashSet<(int, int)> set = new HashSet<(int, int)>();
 
             for (int i = 0; i < count; i++)
             {
@@ -120,9 +121,9 @@ namespace SolriLix.History
 
                         foreach (int id in ids)
                         {
-                            if (!set.Contains(id)) // Unique.
+                            if (!set.Contains((dictionaryIndex, id))) // Unique.
                             {
-                                set.Add(id);
+                                set.Add((dictionaryIndex, id));
                                 var entry = new HistoryEntry(dictionaryIndex, timestamp, period);
                                 entry.GetEntry(dictionary, id);
                                 m_list.Add(entry);

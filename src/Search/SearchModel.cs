@@ -170,9 +170,18 @@ namespace SolriLix.Search
             this.Options |= Searches.ByMeaning;
         }
 
-        private bool CheckTags(ListEntry e)
+        /// <summary>
+        /// Entries of the first active dictionary are checked against the B tags, those of the
+        /// second against the C tags; any other passes.
+        /// </summary>
+        private bool CheckTags(ListEntry e, int iDictionary)
         {
-            return true;
+            switch (iDictionary)
+            {
+                case 1: return CheckTags(e, TagsUserB, IsAndB);
+                case 2: return CheckTags(e, TagsUserC, IsAndC);
+                default: return true;
+            }
         }
 
         private bool CheckTags(ListEntry e, HashSet<string> tagsUser, bool isAnd)
@@ -248,7 +257,7 @@ namespace SolriLix.Search
                         ListEntry e = new ListEntry();
                         e.GetEntry(d, offset);
 
-                        if (!CheckTags(e))
+                        if (!CheckTags(e, iDictionary))
                             continue;
 
                         // The rank is 1-based and follows the order of App.ListDictionaries, so
@@ -307,18 +316,21 @@ namespace SolriLix.Search
         public void InitTags()
         {
             InitTags(ref ListTagsB, App.B.Tags);
+            InitTags(ref ListTagsC, (App.ListDictionaries.Count >= 2) ? App.ListDictionaries[1].Tags : null);
         }
 
+        /// <summary>
+        /// A dictionary without tags gets an empty list.
+        /// </summary>
         private void InitTags(ref List<TagEntry> list, string tags)
         {
+            list = new List<TagEntry>();
             if (tags == null)
             {
-                list = null;
                 return;
             }
             HashSet<string> hTags = new HashSet<string>();
             tags = tags.Replace("\r", "");
-            list = new List<TagEntry>();
             // Only lines that end with '\n' are parsed. Text after the last newline is not read.
             for (int i = 0; ; )
             {

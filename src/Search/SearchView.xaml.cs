@@ -180,7 +180,7 @@ namespace SolriLix.Search
       ListPopupC.ItemsSource = Model.ListTagsC;
     }
 
-    private void PopupB_Closed(object sender, EventArgs e)
+    private async void PopupB_Closed(object sender, EventArgs e)
     {
       // The user tag set is rebuilt from the checked items each time the popup closes, so
       // unchecked tags are dropped.
@@ -198,12 +198,10 @@ namespace SolriLix.Search
       // model again.
       RecapTagsB.DataContext = ClearTagsB.DataContext = Model;
 
-      // This search runs synchronously on the UI thread, and the grid's ItemsSource is not
-      // reassigned here.
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
-    private void PopupC_Closed(object sender, EventArgs e)
+    private async void PopupC_Closed(object sender, EventArgs e)
     {
       Model.TagsUserC.Clear();
       foreach (var tag in Model.ListTagsC)
@@ -217,10 +215,10 @@ namespace SolriLix.Search
       ClearTagsC.DataContext = null;
       RecapTagsC.DataContext = ClearTagsC.DataContext = Model;
 
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
-    private void ClearTagsB_Click(object sender, RoutedEventArgs e)
+    private async void ClearTagsB_Click(object sender, RoutedEventArgs e)
     {
       Model.ClearTagsB();
 
@@ -229,10 +227,10 @@ namespace SolriLix.Search
       ClearTagsB.DataContext = null;
       RecapTagsB.DataContext = ClearTagsB.DataContext = Model;
 
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
-    private void ClearTagsC_Click(object sender, RoutedEventArgs e)
+    private async void ClearTagsC_Click(object sender, RoutedEventArgs e)
     {
       Model.ClearTagsC();
 
@@ -241,27 +239,27 @@ namespace SolriLix.Search
       ClearTagsC.DataContext = null;
       RecapTagsC.DataContext = ClearTagsC.DataContext = Model;
 
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
-    private void IsAndB_Changed(object sender, RoutedEventArgs e)
+    private async void IsAndB_Changed(object sender, RoutedEventArgs e)
     {
       // Updates the search.
       RecapTagsB.DataContext = null;
       ClearTagsB.DataContext = null;
       RecapTagsB.DataContext = ClearTagsB.DataContext = Model;
 
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
-    private void IsAndC_Changed(object sender, RoutedEventArgs e)
+    private async void IsAndC_Changed(object sender, RoutedEventArgs e)
     {
       // Updates the search.
       RecapTagsC.DataContext = null;
       ClearTagsC.DataContext = null;
       RecapTagsC.DataContext = ClearTagsC.DataContext = Model;
 
-      Model.DoSearch();
+      await DoSearchAsync();
     }
 
     private void CloseWarning_Click(object sender, RoutedEventArgs e)

@@ -1,0 +1,61 @@
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using SolriLix.Contracts;
+using SolriLix.Hsk;
+using SolriLix.ScoresLists;
+using SolriLix.Tests;
+
+namespace SolriLix.Scores
+{
+    /// <summary>
+    /// The stored scores of the words of one HSK level, wrong ones first, coloured as in the quiz
+    /// results.
+    /// </summary>
+    public partial class ScoresView : UserControl, IUpdate
+    {
+        private readonly App App = Application.Current as App;
+
+        public static readonly DependencyProperty LevelProperty =
+            DependencyProperty.Register("Level", typeof(int), typeof(ScoresView), new PropertyMetadata(1));
+
+        /// <summary>
+        /// The level shown, at first the quiz level; its button is highlighted.
+        /// </summary>
+        public int Level
+        {
+            get { return (int)GetValue(LevelProperty); }
+            set { SetValue(LevelProperty, value); }
+        }
+
+        public ScoresView()
+        {
+            InitializeComponent();
+            Level = Properties.Settings.Default.TestHskLevel;
+            DataContext = this;
+        }
+
+        public Task UpdateAsync()
+        {
+            ListView.ItemsSource = App.DicScores
+                .Where(kvp => App.DictHsk.TryGetValue(kvp.Key, out HskWord hsk) && hsk.Level == Level)
+                .Select(kvp => new TestEntry(kvp.Value.S, kvp.Value.N, kvp.Value.T) { Chinese = kvp.Key, Traditional = kvp.Key, Simplified = kvp.Key })
+                .OrderByDescending(e => e.S)
+                .ThenBy(e => e.T)
+                .ToList();
+            return Task.CompletedTask;
+        }
+
+        private async void Level_Click(object sender, RoutedEventArgs e)
+        {
+            Level = int.Parse((sender as Button).Content as string);
+            await UpdateAsync();
+        }
+
+        private async void ListView_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            await SmartListView.SelectionChanged(sender as ListView);
+        }
+    }
+}
