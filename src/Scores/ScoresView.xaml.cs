@@ -10,8 +10,8 @@ using SolriLix.Tests;
 namespace SolriLix.Scores
 {
     /// <summary>
-    /// The stored scores of the words of one HSK level, wrong ones first, coloured as in the quiz
-    /// results.
+    /// The quiz scores of the tested words of one HSK level, wrong ones first, coloured as in the
+    /// quiz results.
     /// </summary>
     public partial class ScoresView : UserControl, IUpdate
     {
@@ -39,7 +39,7 @@ namespace SolriLix.Scores
         public Task UpdateAsync()
         {
             ListView.ItemsSource = App.DicScores
-                .Where(kvp => App.DictHsk.TryGetValue(kvp.Key, out HskWord hsk) && hsk.Level == Level)
+                .Where(kvp => kvp.Value.N > 0 && App.DictHsk.TryGetValue(kvp.Key, out HskWord hsk) && hsk.Level == Level)
                 .Select(kvp => new TestEntry(kvp.Value.S, kvp.Value.N, kvp.Value.T) { Chinese = kvp.Key, Traditional = kvp.Key, Simplified = kvp.Key })
                 .OrderByDescending(e => e.S)
                 .ThenBy(e => e.T)
