@@ -1019,6 +1019,30 @@ namespace SolriLix
             await tabItem.UpdateAsync();
         }
 
+        /// <summary>
+        /// Opens a tracks file (.yin) in a track editor tab, under the key and with the icon that
+        /// XdText.SetMedia gives its model; a file that is already open gets its tab back.
+        /// </summary>
+        public async System.Threading.Tasks.Task ShowTabTracksByPathAsync(string path)
+        {
+            await ShowViewTextsAsync();
+
+            var key   = TabModels.GetKey(ViewTypes.EditTracks, path);
+            int index = TabModels.IndexOf(key);
+
+            if (index < 0)
+            {
+                var tm = new Media.EditTracksModel(key, TabModels.GetNextDocIndex(), "/Shared/Images/icons/media_pale_16.png", path);
+
+                index  = TabModels.GetInsertionIndex(tm);
+                TabModels.Items.Insert(index, tm);
+                (Current.MainWindow as MainWindow).FrameTabs.Items.Insert(index, new Media.EditTracksTabItem { DataContext = tm });
+                CheckTabs();
+            }
+
+            ((Current.MainWindow as MainWindow).FrameTabs.Items[index] as TabItem).IsSelected = true;
+        }
+
         public async System.Threading.Tasks.Task ShowMainTextAsync()
         {
             var tab = (Current.MainWindow as MainWindow).FrameTabs;

@@ -164,7 +164,7 @@ namespace SolriLix
             dlg.Title = Settings.Default.AppName;
             // The filter label comes from the language resources. When that resource is missing,
             // FindResource throws rather than returning null.
-            dlg.Filter = FindResource("s_ChineseTexts")?.ToString() + " (*.wen)|*.wen";
+            dlg.Filter = FindResource("s_ChineseTexts")?.ToString() + " (*.wen)|*.wen|" + FindResource("s_TracksFiles")?.ToString() + " (*.yin)|*.yin";
             dlg.FilterIndex = 0;
             dlg.CheckFileExists = true;
             dlg.CheckPathExists = true;
@@ -177,10 +177,15 @@ namespace SolriLix
 
         public async Task OpenFileAsync(string path)
         {
-            // The path is lowercased first, so ".WEN" also matches. Other extensions do nothing.
+            // The path is lowercased first, so ".WEN" also matches. A tracks file opens in the track
+            // editor; other extensions do nothing.
             if (Path.GetExtension(path.ToLower()) == ".wen")
             {
                 await App.ParseFileAsync(path);
+            }
+            else if (Path.GetExtension(path.ToLower()) == ".yin")
+            {
+                await App.ShowTabTracksByPathAsync(path);
             }
         }
 

@@ -55,6 +55,7 @@ namespace SolriLix.Media
 
                 TbSelectUrl.Visibility = Visibility.Visible;
                 RunUrl.Text = Url;
+                Model.Title = GetTabName();
             }
             else
             {
@@ -179,19 +180,19 @@ namespace SolriLix.Media
         /// </summary>
         protected virtual bool SaveAs(string path)
         {
+            string pathOld = Model.FullPath;
             Model.FullPath = path;
             Model.DTB.SetMedia(Model.FullPath, Model.PathMedia, RunUrl.Text);
             Model.DTB.SetTracks(mediaBoard.Tracks);
             Model.SaveAs(path);
             Model.IsMediaChanged = false;
 
-            // FullPath was set to path on entry, so this comparison is always true and the key
-            // update below never runs.
-            if (path == Model.FullPath) return true;
+            // The key and the title follow the file only when it changed.
+            if (path == pathOld) return true;
 
             // Changement du fichier
-            Model.FullPath = path;
             Model.Key = App.TabModels.GetKey(ViewTypes.EditTracks, Model.FullPath);
+            Model.Title = GetTabName();
 
             return true;
         }

@@ -93,7 +93,7 @@ namespace SolriLix.Parse {
 
         public void SetParsedText (string text) {
             DocText = XdText.CreateTextByText(text);
-            RawText = text;
+            RawText = DocText.GetRawText();
             SetTextName();
         }
 

@@ -117,10 +117,10 @@ namespace SolriLix.Parse
         /// </summary>
         private void Maximize_Click(object sender, RoutedEventArgs e)
         {
+            // Width is held at 0 by the running animation, so the expanded width is the one
+            // Minimize_Click started from.
+            m_widthAnimation.To = m_widthAnimation.From;
             m_widthAnimation.From = 0;
-            // Width is held at 0 by the running animation, so ActualWidth here is the collapsed
-            // width rather than the expanded one.
-            m_widthAnimation.To = ClientArea.ActualWidth;
             ClientArea.BeginAnimation(FrameworkElement.WidthProperty, m_widthAnimation);
 
             m_marginAnimation.From = new Thickness(0.0);

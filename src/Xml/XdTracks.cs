@@ -157,25 +157,33 @@ namespace SolriLix.Xml
             return tracks;
         }
 
-        public void AddTrack(int t)
+        public void AddTrack(int t, bool isEnd = false, bool isSilence = false)
         {
             var node = Xml.CreateElement("track");
             var attribute = Xml.CreateAttribute("t");
             attribute.Value = t.ToString();
             node.Attributes.Append(attribute);
+            // The flags are written as "1", the only value GetTracks reads as true.
+            if (isEnd)
+            {
+                node.SetAttribute("end", "1");
+            }
+            if (isSilence)
+            {
+                node.SetAttribute("silence", "1");
+            }
             Xml.DocumentElement.AppendChild(node);
         }
 
         /// <summary>
-        /// Rewrites all tracks from the list in its order. Track attributes other than t, such as
-        /// end or silence, are not carried over.
+        /// Rewrites all tracks from the list in its order, with their end and silence flags.
         /// </summary>
         public void SetTracks(List<MediaTrack> tracks)
         {
             ClearTracks();
             foreach (var track in tracks)
             {
-                AddTrack(track.Position);
+                AddTrack(track.Position, track.IsEnd, track.IsSilence);
             }
         }
 
