@@ -125,7 +125,16 @@ namespace SolriLix.Media
             UpdateAxis();
         }
 
+        /// <summary>
+        /// Playback pauses at the end of the media, and when the board leaves the screen, for
+        /// instance on a change of tab.
+        /// </summary>
         private void Player_MediaEnded(object sender, RoutedEventArgs e)
+        {
+            PausePlayer();
+        }
+
+        private void Board_Unloaded(object sender, RoutedEventArgs e)
         {
             PausePlayer();
         }
