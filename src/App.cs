@@ -892,6 +892,8 @@ namespace SolriLix
                 m_viewError = new ErrorView();
             }
 
+            m_viewError.SetError(x, msg);
+
             await ViewController.SetMasterViewAsync(m_viewError);
         }
 

@@ -208,6 +208,7 @@ namespace SolriLix
             if (tab.Closing())
             {
                 tab.Close();
+                App.TabModels.Items.Remove(model);
 
                 App.CheckTabs();
                 // The home view is shown when the last tab is closed, so the document area is
@@ -511,7 +512,7 @@ namespace SolriLix
             // Settings are saved before the new process starts so that it reads the new language.
             // Shutdown then ends the current instance.
             Settings.Default.Save();
-            Process.Start(Application.ResourceAssembly.Location, "/L" + lang);
+            Process.Start(Environment.ProcessPath, "/L" + lang);
             Application.Current.Shutdown();
         }
 
@@ -664,6 +665,7 @@ namespace SolriLix
             // This refresh is the last binding pass of start-up, and the loader must be hidden
             // only after it.
             await App.UpdateAsync(); // Refresh UI.
+            HideLoader();
         }
 
         public void Hsk1_Click(object sender, RoutedEventArgs e)

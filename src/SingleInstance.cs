@@ -1,10 +1,98 @@
 using System;
+using System.IO;
 using System.IO.Pipes;
 using System.Threading;
 using System.Windows;
 
 namespace SolriLix
 {
+    /// <summary>
+    /// Keeps one running instance per Guid: a named mutex held for the life of the process tells
+    /// the first instance, which reads the arguments of later ones from a named pipe.
+    /// </summary>
+    public class SingleInstance
+    {
+        #region Private Members
+
+        private readonly string m_name;
+
+        private readonly Mutex m_mutex;
+
+        private readonly bool m_isFirstInstance;
+
+        private readonly int m_timeout = 5000;
+
+        #endregion Private Members
+
+        public SingleInstance(Guid identifier)
+        {
+            m_name = identifier.ToString();
+            m_mutex = new Mutex(true, m_name, out m_isFirstInstance);
+        }
+
+        public bool IsFirstInstance
+        {
+            get { return m_isFirstInstance; }
+        }
+
+        /// <summary>
+        /// Raised on the listening thread, once for each string a later instance passes.
+        /// </summary>
+        public event EventHandler<SingleInstanceGenericEventArgs<string>> ArgumentsReceived;
+
+        #region Public Methods
+
+        public void ListenForArgumentsFromSuccessiveInstances()
+        {
+            var thread = new Thread(Listen);
+            thread.IsBackground = true;
+            thread.Start();
+        }
+
+        public void PassArgumentsToFirstInstance(string argument)
+        {
+            using (var client = new NamedPipeClientStream(".", m_name, PipeDirection.Out))
+            {
+                client.Connect(m_timeout);
+                using (var writer = new StreamWriter(client))
+                {
+                    writer.Write(argument);
+                }
+            }
+        }
+
+        #endregion Public Methods
+
+        #region Private Methods
+
+        /// <summary>
+        /// One connection carries one string; a failed connection is dropped and the next awaited.
+        /// </summary>
+        private void Listen()
+        {
+            while (true)
+            {
+                try
+                {
+                    using (var server = new NamedPipeServerStream(m_name, PipeDirection.In))
+                    {
+                        server.WaitForConnection();
+                        using (var reader = new StreamReader(server))
+                        {
+                            string data = reader.ReadToEnd();
+                            ArgumentsReceived?.Invoke(this, new SingleInstanceGenericEventArgs<string> { Data = data });
+                        }
+                    }
+                }
+                catch (IOException)
+                {
+                }
+            }
+        }
+
+        #endregion Private Methods
+    }
+
     /// <summary>
     /// Marshals open-file requests onto the thread whose synchronization context was captured at
     /// construction.

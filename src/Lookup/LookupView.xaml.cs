@@ -397,7 +397,7 @@ namespace SolriLix.Lookup
 			if (uri.Scheme != "app")
 			{
 				if (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps || uri.Scheme == Uri.UriSchemeMailto)
-					Process.Start(uri.AbsoluteUri); // External weblink
+					Process.Start(new ProcessStartInfo(uri.AbsoluteUri) { UseShellExecute = true }); // External weblink
 				args.Cancel = true;
 				return;
 			}

@@ -260,7 +260,7 @@ namespace SolriLix.Media
         private void TryUrl_Click(object sender, RoutedEventArgs e)
         {
             // The link text is opened with the shell.
-            Process.Start(RunUrl.Text);
+            Process.Start(new ProcessStartInfo(RunUrl.Text) { UseShellExecute = true });
         }
 
         private string GetTabName()

@@ -24,7 +24,7 @@ namespace SolriLix.Parse {
         private void Hyperlink_Click(object sender, RoutedEventArgs e) {
             // Process.Start hands the text to the shell, so an empty string is skipped here.
             if(TbUrl.Text.Length == 0) return;
-            Process.Start(TbUrl.Text);
+            Process.Start(new ProcessStartInfo(TbUrl.Text) { UseShellExecute = true });
         }
     }
 }

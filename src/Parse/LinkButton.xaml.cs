@@ -72,7 +72,7 @@ namespace SolriLix.Parse
         {
             if (File.Exists(m_path) || Directory.Exists(m_path))
             {
-                Process.Start(m_path);
+                Process.Start(new ProcessStartInfo(m_path) { UseShellExecute = true });
             }
             else if (m_url != null && m_url.Length > 0)
             {
@@ -150,7 +150,7 @@ namespace SolriLix.Parse
 
         void OpenLink(string path)
         {
-            Process.Start(path);
+            Process.Start(new ProcessStartInfo(path) { UseShellExecute = true });
         }
 
         private void Edit_Click(object sender, RoutedEventArgs e)

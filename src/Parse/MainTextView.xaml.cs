@@ -291,7 +291,7 @@ namespace SolriLix.Parse {
 					case DlgMissingDocument.SearchModes.Computer:
 						return GetMediaFile(pathMedia);
 					case DlgMissingDocument.SearchModes.Internet:
-						Process.Start(url);
+						Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 						return null;
 					default:
 						return null;

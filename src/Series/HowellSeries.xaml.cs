@@ -361,7 +361,7 @@ namespace SolriLix.Series
 
             if (args.Uri.Scheme != "app")
             {
-                Process.Start(args.Uri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(args.Uri.AbsoluteUri) { UseShellExecute = true });
                 args.Cancel = true;
                 return;
             }

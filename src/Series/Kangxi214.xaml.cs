@@ -827,7 +827,7 @@ namespace SolriLix.Series
             // embedded browser stays on the grid.
             if (args.Uri.Scheme != "app")
             {
-                Process.Start(args.Uri.AbsoluteUri);
+                Process.Start(new ProcessStartInfo(args.Uri.AbsoluteUri) { UseShellExecute = true });
                 args.Cancel = true;
                 return;
             }
