@@ -85,8 +85,7 @@ namespace SolriLix.Dictionaries.NsHanDeDict
     /// </summary>
     protected override string EnhanceXml (int id, string xml)
     {
-      // The base class is called with id 0 rather than the id passed in.
-      xml = base.EnhanceXml (0, xml);
+      xml = base.EnhanceXml (id, xml);
       var doc = XDocument.Parse(xml);
       // The attribute is removed inside the loop, so this must not filter on it lazily after
       // changes take effect; the query is enumerated while the elements are being modified.

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace SolriLix.Dictionaries.NsDDB
+{
+    /// <summary>
+    /// The dictionary's source: its name, description and UrlCredits.
+    /// </summary>
+    public partial class Credits : UserControl
+    {
+        public Credits()
+        {
+            InitializeComponent();
+        }
+    }
+}
