@@ -472,15 +472,7 @@ namespace SolriLix.Lookup
 
 		async Task App_ShowWordAsync(string query)
 		{
-			var args = new Dictionary<string, string>();
-			foreach (string arg_str in query.Split('&'))
-			{
-				// Every argument must contain "="; without it pos is -1 and Substring throws.
-				int pos = arg_str.IndexOf('=');
-				string k = arg_str.Substring(0, pos).Trim();
-				string v = arg_str.Substring(pos + 1).Trim();
-				args[k] = v;
-			}
+			var args = SeriesTools.GetValues(query);
 
 			string traditional = null;
 			string simplified = null;
@@ -763,68 +755,10 @@ namespace SolriLix.Lookup
 			var keyPhrases = new HashSet<string>();
 
 			var app = Application.Current as App;
-			// Only characters from U+3400 through U+9FA5 have records; anything else yields null,
-			// which the caller appends as nothing.
-			if (v < '㐀' || v > '\u9fa5')
-				return null;
-			// The index comes from the same formula IsWiegerInfo uses, so a character that passed
-			// IsWiegerInfo reads the same record here; change both together.
-			int inews = v * 12853 % 27779;
-			string one = app.m_iwn.Read(inews);
-			if (string.IsNullOrEmpty(one))
+			if (!SeriesTools.ReadWieger(app.m_iwn, v, langWieger, keyPhrases, phonetics))
 				return null;
 
 			sb.Append("<div style='display:inline-block; width:1.5em; color:gray; padding-left:.5em; font-family:" + app.FontHanzi + "; font-size:1.5em;'>" + (showVariants ? v.ToString() : "") + "</div>");
-
-			int numVar = 0;
-			// The record is a run of chunks, each preceded by one character holding its length, so
-			// numVar always lands on the next length character; a wrong length throws in
-			// Substring.
-			while (numVar < one.Length)
-			{
-				int len = (one[numVar++] - '一') % 128;
-				string chunk = one.Substring(numVar, len);
-				numVar += len;
-
-				int c = (chunk[0] - '一') % 1024;
-				c = (180 - c);
-
-				// Chunks tagged 178 or 179 belong to one edition only and are skipped for the
-				// other; the tag character is stripped before the common decoding below.
-				switch (c)
-				{
-				case 178:
-					if (langWieger != "fr") continue;
-					chunk = chunk.Substring(1);
-					break;
-				case 179:
-					if (langWieger != "en") continue;
-					chunk = chunk.Substring(1);
-					break;
-				}
-
-				int code = (chunk[0] - '一') % 1024;
-				int ipost = code / 256;
-				code = (180 - code % 256);
-
-				// ipost characters after the code form the key phrase; any character left after
-				// them carries a phonetic number.
-				string sutf8 = chunk.Substring(1, ipost);
-				var no = new StringBuilder();
-				foreach (char one_c in sutf8)
-					no.Append((char) ((one_c - '一' + 2) % 26 + 'A'));
-				sutf8 = no.ToString();
-
-				keyPhrases.Add(code + " " + sutf8);
-				// A chunk with nothing after its key phrase adds no phonetic, so "Phon." is shown
-				// only if some chunk had one.
-				if (chunk.Length > ipost + 1)
-				{
-					int num = (chunk[ipost + 1] - '一') % 1024;
-					num = (num + 633) % 858 + 1;
-					phonetics.Add(num);
-				}
-			}
 
 			if (keyPhrases.Count > 0)
 			{
@@ -873,12 +807,12 @@ namespace SolriLix.Lookup
 			if (langWieger == "fr")
 			{
 				sb.Append(FindResource("s_According to") + " CARACTERES CHINOIS du P.L\u00e9on Wieger SJ");
-				sb.Append(" (" + FindResource("s_French edition") + "). " + FindResource("s_Click here for") + " " + FindResource("s_references to the English edition"));
+				sb.Append(" (" + FindResource("s_French edition") + "). <a href='app://toggle?lang_wieger'>" + FindResource("s_Click here for") + " " + FindResource("s_references to the English edition") + "</a>");
 			}
 			else
 			{
 				sb.Append("Content: see " + FindResource("s_CHINESE CHARACTERS by Dr. L. Wieger SJ"));
-				sb.Append(" (" + FindResource("s_English edition") + "). " + FindResource("s_Click here for") + " " + FindResource("s_references to the French edition"));
+				sb.Append(" (" + FindResource("s_English edition") + "). <a href='app://toggle?lang_wieger'>" + FindResource("s_Click here for") + " " + FindResource("s_references to the French edition") + "</a>");
 			}
 
 			sb.Append(".");

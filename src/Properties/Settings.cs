@@ -279,7 +279,7 @@ namespace SolriLix.Properties
         }
 
         [UserScopedSetting]
-        [DefaultSettingValue("")]
+        [DefaultSettingValue("type=kangxi214")]
         public string LastSeries
         {
             get { return (string)this["LastSeries"]; }

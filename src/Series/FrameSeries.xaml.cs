@@ -85,14 +85,7 @@ namespace SolriLix.Series
 
             // The query has the form "key=value&key=value". A later duplicate key overwrites an
             // earlier one, so "type=phon858&type=kangxi214" selects Kangxi 214.
-            Dictionary<string, string> d = new Dictionary<string, string>();
-            foreach (string s in m_query.Split('&'))
-            {
-                int pos = s.IndexOf('=');
-                string key = s.Substring(0, pos).Trim();
-                string value = s.Substring(pos + 1).Trim();
-                d[key] = value;
-            }
+            Dictionary<string, string> d = SeriesTools.GetValues(m_query);
 
             // Without a "type" key, or with an unknown one, the current selection and list stay as
             // they are, but the header and language buttons still refresh.
@@ -101,18 +94,19 @@ namespace SolriLix.Series
                 switch (d["type"])
                 {
                     case "phon858":
-                        SelectItem(Phon858, BtnPhon858, true);
                         // The list receives the whole query string, not only its type, and keeps
-                        // it so its button can show it again later.
+                        // it so its button can show it again later. It gets it before SelectItem
+                        // refreshes it.
                         Phon858.Query = m_query;
+                        SelectItem(Phon858, BtnPhon858, true);
                         break;
                     case "etym177":
-                        SelectItem(Etym177, BtnEtym177, true);
                         Etym177.Query = m_query;
+                        SelectItem(Etym177, BtnEtym177, true);
                         break;
                     case "kangxi214":
-                        SelectItem(Kangxi214, BtnKangxi214, true);
                         Kangxi214.Query = m_query;
+                        SelectItem(Kangxi214, BtnKangxi214, true);
                         break;
                     case "wieger_series":
                         SelectItem(WiegerSeries, BtnWiegerSeries, true);

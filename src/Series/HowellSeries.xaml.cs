@@ -37,11 +37,6 @@ namespace SolriLix.Series
         private IRHowell m_irSemantic;
 
         /// <summary>
-        /// Stocke le contexte de recherche.
-        /// </summary>
-        private WiegerSeriesContext m_context = new WiegerSeriesContext();
-
-        /// <summary>
         /// Initialise une instance de la classe <see cref="HowellSeries"/>.
         /// </summary>
         public HowellSeries()
@@ -77,14 +72,6 @@ namespace SolriLix.Series
         }
 
         /// <summary>
-        /// Evénement déclenché au chargement de l'interface.
-        /// </summary>
-        private async void UserControl_Loaded(object sender, RoutedEventArgs e)
-        {
-            await UpdateAsync();
-        }
-
-        /// <summary>
         /// Actualise l'affichage des séries.
         /// </summary>
         public async Task UpdateAsync()
@@ -94,29 +81,12 @@ namespace SolriLix.Series
                 return;
             }              
 
-            // Compared before Update; an unchanged query only reapplies font and language and
-            // keeps the loaded page, including items the user expanded or collapsed.
-            bool isStillDataValid = this.m_context.IsValidData(this.Query);
-            this.m_context.Update(this.Query);
-
-            this.SetFontSize();
-            if (isStillDataValid)
+            if (this.IsPageValid())
             {
-                this.SetLang();
                 return;
             }
 
-            System.Collections.Generic.Dictionary<string, string> values = new Dictionary<string, string>();
-            // The query is a list of key=value pairs joined by '&'; a pair without '=' makes
-            // Substring throw, and a repeated key keeps its last value.
-            string[] queries = this.Query.Split('&');
-            foreach (string q in queries)
-            {
-                int pos = q.IndexOf('=');
-                string key = q.Substring(0, pos).Trim();
-                string value = q.Substring(pos + 1).Trim();
-                values[key] = value;
-            }
+            Dictionary<string, string> values = SeriesTools.GetValues(this.Query);
             string sSeries;
 
             // Precedence is c, then phonosem, then semantic; with none of them the series of '仁'
@@ -147,11 +117,7 @@ namespace SolriLix.Series
             {
                 return;
             }
-            string template = System.IO.File.ReadAllText(System.Environment.CurrentDirectory + "/Shared/Html/series.html");
-            string dirHtml = System.Environment.CurrentDirectory + @"\Shared\Html\";
-            template = template.Replace("%BASEDIR%", dirHtml);
-            template = template.Replace("%SERIES%", sSeries);
-            this.WebBrowser.NavigateToString(template);
+            this.NavigateToSeries(sSeries);
         }
 
         /// <summary>
@@ -216,50 +182,11 @@ namespace SolriLix.Series
         /// <returns>La chaîne de caractères au format HTML.</returns>
         private string GetHowellSeriesPhonosemantic(int rank, int iSeries, bool isExpanded)
         {
-            StringBuilder sb = new StringBuilder();
-
-            // Series numbers are 1-based while the index reads 0-based entries. Each entry is a
-            // plain-text name followed by XML fragments; without a '<', IndexOf returns -1 and
-            // Substring throws.
-            string phonosem = this.m_irPhonosem.Read(iSeries - 1);
-            int pos = phonosem.IndexOf('<');
-            string name = phonosem.Substring(0, pos);
-            // The fragments are wrapped in a single root so they parse as one document.
-            string xml = "<howell>" + phonosem.Substring(pos) + "</howell>";
-
-            string title = "<span style='font-weight:bold;'>" +
+            // Series numbers are 1-based while the index reads 0-based entries.
+            return this.GetSeriesItem(rank,
                 "<span class='en'>Phonosemantic element</span>" +
-                "<span class='fr'>Elément phonosémantique</span> " +
-                name +
-                "</span>";
-            sb.Append(this.GetItemHeader(rank, title, isExpanded));
-
-            // The content id "<rank>_content" must match the ids built by GetItemHeader and the
-            // rank passed by the toggle link.
-            sb.Append("<div id='" + rank.ToString() + "_content' style='display:" + (isExpanded ? "block" : "none") + "; margin-bottom:2em;'>");
-
-            XDocument xdoc = XDocument.Parse(xml);
-            // Each c element needs a w attribute; a link to show_word is added to it for the
-            // transform to use, and a missing w throws.
-            foreach (var c in xdoc.Root.Elements("c"))
-            {
-                c.Add(new XAttribute("link", "app://show_word?w=" + c.Attribute("w").Value));
-            }
-            xml = xdoc.ToString();
-            if (xml != null)
-            {
-                XPathDocument xpathDoc = new XPathDocument(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(xml))));
-                StringBuilder sbOut = new StringBuilder();
-                // The writer reuses the compiled transform's own output settings so the HTML is
-                // serialised the way the stylesheet declares.
-                XmlWriter xmlOut = XmlWriter.Create(sbOut, HowellTools.CompiledTransform.OutputSettings);
-                HowellTools.CompiledTransform.Transform(xpathDoc, xmlOut);
-                sb.Append(sbOut.ToString());
-            }
-
-            sb.Append("</div>");
-
-            return sb.ToString();
+                "<span class='fr'>Elément phonosémantique</span>",
+                this.m_irPhonosem.Read(iSeries - 1), isExpanded);
         }
 
         /// <summary>
@@ -271,256 +198,10 @@ namespace SolriLix.Series
         /// <returns>La chaîne de caractères au format HTML.</returns>
         private string GetHowellSeriesSemantic(int rank, int iSeries, bool isExpanded)
         {
-            StringBuilder sb = new StringBuilder();
-
-            string semantic = this.m_irSemantic.Read(iSeries - 1);
-            int pos = semantic.IndexOf('<');
-            string name = semantic.Substring(0, pos);
-            string xml = "<howell>" + semantic.Substring(pos) + "</howell>";
-
-            string title = "<span style='font-weight:bold;'>" +
+            return this.GetSeriesItem(rank,
                 "<span class='en'>Semantic element</span>" +
-                "<span class='fr'>Elément sémantique</span> " +
-                name +
-                "</span>";
-            sb.Append(this.GetItemHeader(rank, title, isExpanded));
-
-            sb.Append("<div id='" + rank.ToString() + "_content' style='display:" + (isExpanded ? "block" : "none") + "; margin-bottom:2em;'>");
-
-            XDocument xdoc = XDocument.Parse(xml);
-            foreach (var c in xdoc.Root.Elements("c"))
-            {
-                c.Add(new XAttribute("link", "app://show_word?w=" + c.Attribute("w").Value));
-            }
-            xml = xdoc.ToString();
-            if (xml != null)
-            {
-                XPathDocument xpathDoc = new XPathDocument(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(xml))));
-                StringBuilder sbOut = new StringBuilder();
-                XmlWriter xmlOut = XmlWriter.Create(sbOut, HowellTools.CompiledTransform.OutputSettings);
-                HowellTools.CompiledTransform.Transform(xpathDoc, xmlOut);
-                sb.Append(sbOut.ToString());
-            }
-
-            sb.Append("</div>");
-
-            return sb.ToString();
-        }
-
-        /// <summary>
-        /// Renvoie la chaîne de caractères au format HTML représentant l'entête d'une item dans les séries.
-        /// </summary>
-        /// <param name="rank">Classement de l'item.</param>
-        /// <param name="title">Texte de l'en-tête de l'item.</param>
-        /// <param name="isExpanded">Series should be expanded at loading if true.</param>
-        /// <returns>La chaîne de caractères au format HTML.</returns>
-        private string GetItemHeader(int rank, string title, bool isExpanded)
-        {
-            string sItem = "<a class='header' href='app://toggle?" + rank.ToString() + "'>" +
-                    "<div style='display:inline-block; width:2em; text-align:center;'>" +
-                        "<div id='" + rank.ToString() + "_symbol_off' class='symbol off' style='display:" + (isExpanded ? "none" : "inline-block") + ";'><img class='symbol off' src='images/expand.png'/></div>" +
-                        "<div id='" + rank.ToString() + "_symbol_on' class='symbol on' style='display:" + (isExpanded ? "inline-block" : "none") + ";'><img class='symbol on' src='images/unexpand.png'/></div>" +
-                    "</div>" + title +
-                    "</a>";
-            return sItem;
-        }
-
-        /// <summary>
-        /// Affiche ou masque les blocs d'informations des séries.
-        /// </summary>
-        /// <param name="rank">Classement des blocs.</param>
-        private void ToggleItem(string rank)
-        {
-            try
-            {
-                this.WebBrowser.InvokeScript("toggleItem", new object[] { rank });
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsque le contenu HTML a fini d'être chargé.
-        /// </summary>
-        private void WebBrowser_LoadCompleted(object sender, NavigationEventArgs e)
-        {
-            this.SetLang();
-            this.SetFontSize();
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsque le contenu HTML est modifié.
-        /// </summary>
-        private async void WebBrowser_Navigating(object sender, NavigatingCancelEventArgs args)
-        {
-            if (args.Uri == null)
-            {
-                return;
-            }
-
-            if (args.Uri.Scheme != "app")
-            {
-                Process.Start(args.Uri.AbsoluteUri);
-                args.Cancel = true;
-                return;
-            }
-
-            args.Cancel = true;
-
-            string host = args.Uri.Host;
-            string query = args.Uri.Query;
-            // Uri.Query starts with '?', which is removed before the query string is passed on.
-            if (query != null && query.Length > 0)
-            {
-                query = query.Substring(1);
-            }
-            query = System.Uri.UnescapeDataString(query);
-
-            switch (host)
-            {
-                case "toggle":
-                    // Toggling is handled by page script so that expanding or collapsing an item
-                    // needs no reload.
-                    this.ToggleItem(query);
-                    break;
-                case "show_word":
-                    await this.ShowWordAsync(query);
-                    break;
-                case "show_series":
-                    await App.ShowViewSeriesAsync(query, true);
-                    break;
-            }
-        }
-
-        /// <summary>
-        /// Affiche les mots.
-        /// </summary>
-        /// <param name="query">Informations de recherche.</param>
-        private async Task ShowWordAsync(string query)
-        {
-            System.Collections.Generic.Dictionary<string, string> values = new Dictionary<string, string>();
-            string[] queries = query.Split('&');
-            foreach (string q in queries)
-            {
-                int pos = q.IndexOf('=');
-                string key = q.Substring(0, pos).Trim();
-                string value = q.Substring(pos + 1).Trim();
-                values[key] = value;
-            }
-            string trad = null;
-            string simp = null;
-            string w = null;
-            string dict = null;
-            if (values.ContainsKey("t"))
-            {
-                trad = values["t"];
-            }
-            if (values.ContainsKey("s"))
-            {
-                simp = values["s"];
-            }
-            if (values.ContainsKey("w"))
-            {
-                w = values["w"];
-            }
-            if (values.ContainsKey("dict"))
-            {
-                dict = values["dict"];
-            }
-            // When w is given, the dictionaries supply the traditional and simplified forms;
-            // explicit t and s values are then overwritten.
-            if (w != null)
-            {
-                // Recherche des sinogrammes dans les dictionnaires pour les afficher au mieux
-                IndexEntry firstEntry = null;
-                if (dict != null)
-                {
-                    // With a named dictionary, an unknown word stops here and nothing is shown;
-                    // without one, the first dictionary that knows the word wins.
-                    var nav = App.ChineseDictionaries[dict].X;
-                    int[] idEntries = nav.GetIdEntriesMain(w);
-                    if (idEntries == null)
-                    {
-                        return;
-                    }
-                    firstEntry = new IndexEntry();
-                    nav.GetIndexEntry(idEntries[0], firstEntry);
-                }
-                else
-                {
-                    foreach (var nav in App.ListDictionaries)
-                    {
-                        int[] idEntries = nav.GetIdEntriesMain(w);
-                        if (idEntries != null)
-                        {
-                            firstEntry = new IndexEntry();
-                            nav.GetIndexEntry(idEntries[0], firstEntry);
-                            break;
-                        }
-                    }
-                }
-                if (firstEntry != null)
-                {
-                    trad = firstEntry.Traditional;
-                    simp = firstEntry.Simplified;
-                }
-                else
-                {
-                    // No dictionary knows the word, so it is shown as both its traditional and
-                    // simplified form.
-                    trad = simp = w;
-                }
-            }
-            await App.ShowWordAsync(trad, simp, true);
-        }
-
-        /// <summary>
-        /// Met à jour la langue dans la recherche HTML.
-        /// </summary>
-        private void SetLang()
-        {
-            string lang = Properties.Settings.Default.LangWieger;
-            try
-            {
-                this.WebBrowser.InvokeScript("setLang", new object[] { lang });
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Affecte la taille de police utilisée dans la recherche HTML.
-        /// </summary>
-        private void SetFontSize()
-        {
-            if (!this.IsVisible)
-            {
-                return;
-            }
-
-            try
-            {
-                string fontSize = Properties.Settings.Default.SizeSeries.ToString() + "%";
-                this.WebBrowser.InvokeScript("setFontSize", new object[] { fontSize });
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsqe la taille de police utilisée pour les blocs de texte est modifiée.
-        /// </summary>
-        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            if (App.Context == null || !App.Context.IsAppInited)
-            {
-                return;
-            }
-
-            this.SetFontSize();
+                "<span class='fr'>Elément sémantique</span>",
+                this.m_irSemantic.Read(iSeries - 1), isExpanded);
         }
     }
 }

@@ -676,11 +676,6 @@ namespace SolriLix.Series
             "flute"};
 
         /// <summary>
-        /// Stocke le contexte de recherche.
-        /// </summary>
-        private WiegerSeriesContext m_context = new WiegerSeriesContext();
-
-        /// <summary>
         /// Initialise une instance de la classe <see cref="Kangxi214"/>.
         /// </summary>
         public Kangxi214()
@@ -694,7 +689,7 @@ namespace SolriLix.Series
         /// <summary>
         /// Evénement déclenché au chargement de l'interface.
         /// </summary>
-        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        private new void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // This directory is computed but not used by the grid, which is built entirely from
             // the static tables below.
@@ -786,127 +781,9 @@ namespace SolriLix.Series
                 return;
             }
 
-            // The check must run before Update, which overwrites the stored query and would make
-            // the comparison always true.
-            bool isStillDataValid = this.m_context.IsValidData(this.Query);
-            this.m_context.Update(this.Query);
-
-            this.SetFontSize();
-            // The grid never changes with the query, so only language needs reapplying when the
-            // query is unchanged; otherwise the page keeps its current state.
-            if (isStillDataValid)
-            {
-                this.SetLang();
-            }
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsque le contenu HTML a fini d'être chargé.
-        /// </summary>
-        private void WebBrowser_LoadCompleted(object sender, NavigationEventArgs e)
-        {
-            // Script calls are only possible once the page has loaded, so both settings are
-            // applied here after each navigation.
-            this.SetLang();
-            this.SetFontSize();
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsque le contenu HTML est modifié.
-        /// </summary>
-        private async void WebBrowser_Navigating(object sender, NavigatingCancelEventArgs args)
-        {
-            // Navigating also fires for the initial NavigateToString load, where Uri is null; that
-            // load must be allowed through.
-            if (args.Uri == null)
-            {
-                return;
-            }
-
-            // Any link outside the app scheme is opened with the shell's default handler and the
-            // embedded browser stays on the grid.
-            if (args.Uri.Scheme != "app")
-            {
-                Process.Start(args.Uri.AbsoluteUri);
-                args.Cancel = true;
-                return;
-            }
-
-            // App links are always cancelled so the embedded page is never replaced; the host and
-            // query only select an action.
-            args.Cancel = true;
-
-            string host = args.Uri.Host;
-            string query = args.Uri.Query;
-            if (query != null && query.Length > 0)
-            {
-                // Uri.Query starts with '?', which is removed before the query string is passed
-                // on.
-                query = query.Substring(1);
-            }
-            query = System.Uri.UnescapeDataString(query);
-
-            if (host == "show_series")
-            {
-                await App.ShowViewSeriesAsync(query, true);
-            }
-        }
-
-        /// <summary>
-        /// Met à jour la langue dans la recherche HTML.
-        /// </summary>
-        private void SetLang()
-        {
-            // InvokeScript throws when the page or the script function is not available, for
-            // example before loading completes; such failures are ignored and the call is retried
-            // at LoadCompleted.
-            string lang = Properties.Settings.Default.LangWieger;
-            try
-            {
-                this.WebBrowser.InvokeScript("setLang", new object[] { lang });
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Affecte la taille de police utilisée dans la recherche HTML.
-        /// </summary>
-        private void SetFontSize()
-        {
-            // The font is not pushed to a hidden view; LoadCompleted and UpdateAsync set it again
-            // once the view is shown.
-            if (!this.IsVisible)
-            {
-                return;
-            }
-
-            try
-            {
-                // The setting is passed as a percentage string, for example 120 becomes "120%".
-                string fontSize = Properties.Settings.Default.SizeSeries.ToString() + "%";
-                this.WebBrowser.InvokeScript("setFontSize", new object[] { fontSize });
-            }
-            catch
-            {
-            }
-        }
-
-        /// <summary>
-        /// Evénement déclenché lorsqe la taille de police utilisée pour les blocs de texte est modifiée.
-        /// </summary>
-        private void TextBox_TextChanged(object sender, TextChangedEventArgs e)
-        {
-            // The hidden TextBox is bound to the SizeSeries setting only to raise this event when
-            // it changes; changes during start-up are ignored until the application reports it is
-            // initialised.
-            if (App.Context == null || !App.Context.IsAppInited)
-            {
-                return;
-            }
-
-            this.SetFontSize();
+            // The grid never changes with the query, so only font and language are reapplied;
+            // otherwise the page keeps its current state.
+            this.IsPageValid();
         }
     }
 }
