@@ -15,6 +15,7 @@ namespace SolriLix.History
     {
         private static List<HistoryItem> m_items = new List<HistoryItem>();
         private static int m_position = -1;
+        private static bool m_isLoaded;
 
         private static string GetPath()
         {
@@ -38,11 +39,19 @@ namespace SolriLix.History
                 TimeStamp = (DateTime)x.Attribute("d"),
             }).ToList();
             m_position = m_items.Count - 1;
+            m_isLoaded = true;
         }
 
+        /// <summary>
+        /// A saved file that Startup has not read (start-up failed or not yet done) is kept.
+        /// </summary>
         public static void Save()
         {
             string path = GetPath();
+            if (!m_isLoaded && File.Exists(path))
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             new XElement("history", m_items.Select(item => new XElement("w",
                 new XAttribute("d", item.TimeStamp),

@@ -17,6 +17,7 @@ namespace SolriLix.Ratings
     {
         private static Stack<Step> m_undo = new Stack<Step>();
         private static Stack<Step> m_redo = new Stack<Step>();
+        private static bool m_isLoaded;
 
         private static string GetPath()
         {
@@ -39,11 +40,19 @@ namespace SolriLix.Ratings
             {
                 scores[(string)x.Attribute("w")] = new RatingsItem { S = (int)x.Attribute("s"), N = (int)x.Attribute("n"), T = (DateTime)x.Attribute("t") };
             }
+            m_isLoaded = true;
         }
 
+        /// <summary>
+        /// A saved file that Startup has not read (start-up failed or not yet done) is kept.
+        /// </summary>
         public static void Save()
         {
             string path = GetPath();
+            if (!m_isLoaded && File.Exists(path))
+            {
+                return;
+            }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             new XElement("words", (Application.Current as App).DicScores.Select(kvp => new XElement("w",
                 new XAttribute("w", kvp.Key),
