@@ -150,7 +150,9 @@ namespace SolriLix.Lists
                     first[word] = e.RankActiveDictionary;
                 }
             }
-            grid.Items.Filter = o => first[GetWord(o as ListEntry)] == (o as ListEntry).RankActiveDictionary;
+            // The grid keeps this filter when its ItemsSource or the variants change, until the
+            // next SetFilter: a word it did not count then passes.
+            grid.Items.Filter = o => !first.TryGetValue(GetWord(o as ListEntry), out int rank) || rank == (o as ListEntry).RankActiveDictionary;
         }
 
         /// <summary>

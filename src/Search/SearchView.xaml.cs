@@ -244,6 +244,11 @@ namespace SolriLix.Search
 
     private async void IsAndB_Changed(object sender, RoutedEventArgs e)
     {
+      // The box shows IsAndB; when ClearTagsB has already reset it, its own search follows.
+      bool isAnd = (sender as CheckBox).IsChecked == true;
+      if (Model.IsAndB == isAnd) { return; }
+      Model.IsAndB = isAnd;
+
       // Updates the search.
       RecapTagsB.DataContext = null;
       ClearTagsB.DataContext = null;
@@ -254,6 +259,11 @@ namespace SolriLix.Search
 
     private async void IsAndC_Changed(object sender, RoutedEventArgs e)
     {
+      // The box shows IsAndC; when ClearTagsC has already reset it, its own search follows.
+      bool isAnd = (sender as CheckBox).IsChecked == true;
+      if (Model.IsAndC == isAnd) { return; }
+      Model.IsAndC = isAnd;
+
       // Updates the search.
       RecapTagsC.DataContext = null;
       ClearTagsC.DataContext = null;
