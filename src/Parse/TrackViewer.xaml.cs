@@ -17,6 +17,8 @@ namespace SolriLix.Parse {
             m_refText = refText;
             m_rank = rank;
             m_position = position;
+            // The link shows its track number, which UpdateTextTracks counts as well.
+            Inlines.Add(rank.ToString());
         }
 
         private void Hyperlink_Click (object sender, RoutedEventArgs e) {

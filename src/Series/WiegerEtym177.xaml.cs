@@ -19,6 +19,7 @@ namespace SolriLix.Series
         public WiegerEtym177()
         {
             this.InitializeComponent();
+            this.Query = "type=etym177";
         }
 
         /// <summary>

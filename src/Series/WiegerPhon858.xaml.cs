@@ -19,6 +19,7 @@ namespace SolriLix.Series
         public WiegerPhon858()
         {
             this.InitializeComponent();
+            this.Query = "type=phon858";
         }
 
         /// <summary>
