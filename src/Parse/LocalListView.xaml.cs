@@ -24,6 +24,7 @@ namespace SolriLix.Parse
         public LocalListView()
         {
             InitializeComponent();
+            SmartDataGrid.SetContextMenu(DataGridWords);
         }
 
         /// <summary>

@@ -20,6 +20,8 @@ namespace SolriLix.Parse
           : base(ParseModel)
         {
             InitializeComponent();
+            SmartDataGrid.SetContextMenu(DataGridLeft);
+            SmartDataGrid.SetContextMenu(DataGridRight);
 
             IsCharsMin.IsChecked = Properties.Settings.Default.IsCharsMin;
         }
