@@ -243,10 +243,12 @@ namespace SolriLix
                         string new_lang = arg.Substring(2);
 
                         Settings.Default.Lang = new_lang;
-                        // This launch returns before the single-instance check. It neither
-                        // registers as first instance nor forwards anything, and its argument is
-                        // not opened as a file. The value is persisted by Settings.Default.Save in
-                        // Application_Exit.
+                        // This launch replaces the instance that is shutting down, which may still
+                        // hold the mutex: it listens for later launches without the check, and its
+                        // argument is not opened as a file. The value is persisted by
+                        // Settings.Default.Save in Application_Exit.
+                        singleInstance.ArgumentsReceived += SingleInstanceParameter;
+                        singleInstance.ListenForArgumentsFromSuccessiveInstances();
                         return;
                     }
                 }

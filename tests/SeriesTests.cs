@@ -32,6 +32,18 @@ namespace SolriLix.Tests
         }
 
         [Fact]
+        public void GetValues_SkipsPairsWithoutEquals_LastKeyWins()
+        {
+            // The Series button restores an empty LastSeries after a null query was saved.
+            Assert.Empty(SeriesTools.GetValues(""));
+
+            var values = SeriesTools.GetValues("type=phon858&c&type=wieger_series& c = 仁 ");
+            Assert.Equal(2, values.Count);
+            Assert.Equal("wieger_series", values["type"]);
+            Assert.Equal("仁", values["c"]);
+        }
+
+        [Fact]
         public void WiegerSeriesContext_RebuildsOnlyWhenTheQueryChanges()
         {
             var context = new WiegerSeriesContext();

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using SolriLix.Contracts;
-using SolriLix.Hsk;
 using SolriLix.ScoresLists;
 using SolriLix.Tests;
 
@@ -38,8 +37,10 @@ namespace SolriLix.Scores
 
         public Task UpdateAsync()
         {
+            // The level's list in the quizzes' script, as the report reads it.
+            var list = (App.B as ITestDictionary).GetListHsk(Level, Properties.Settings.Default.IsTraditionalTests);
             ListView.ItemsSource = App.DicScores
-                .Where(kvp => kvp.Value.N > 0 && App.DictHsk.TryGetValue(kvp.Key, out HskWord hsk) && hsk.Level == Level)
+                .Where(kvp => kvp.Value.N > 0 && list.Contains(kvp.Key))
                 .Select(kvp => new TestEntry(kvp.Value.S, kvp.Value.N, kvp.Value.T) { Chinese = kvp.Key, Traditional = kvp.Key, Simplified = kvp.Key })
                 .OrderByDescending(e => e.S)
                 .ThenBy(e => e.T)

@@ -130,8 +130,8 @@ namespace SolriLix.Search
       SmartDataGrid.SetFilter(DataGridWords);
       SetSelection();
 
-      // The No result message is always collapsed here, even when the search returns no rows.
-      NoResult.Visibility = Visibility.Collapsed;
+      // The No result message shows when no row is left after the filter.
+      NoResult.Visibility = DataGridWords.Items.Count > 0 ? Visibility.Collapsed : Visibility.Visible;
     }
 
     private void SetSelection()

@@ -55,12 +55,14 @@ namespace SolriLix.Series
         /// </summary>
         public static Dictionary<string, string> GetValues(string query)
         {
-            // A pair without '=' makes Substring throw, and a repeated key keeps its last value, so
-            // "type=phon858&type=kangxi214" gives kangxi214.
+            // A pair without '=' (as in an empty query) is skipped, and a repeated key keeps its
+            // last value, so "type=phon858&type=kangxi214" gives kangxi214.
             Dictionary<string, string> values = new Dictionary<string, string>();
             foreach (string q in query.Split('&'))
             {
                 int pos = q.IndexOf('=');
+                if (pos < 0)
+                    continue;
                 string key = q.Substring(0, pos).Trim();
                 string value = q.Substring(pos + 1).Trim();
                 values[key] = value;

@@ -227,7 +227,7 @@ namespace SolriLix.Dictionaries.NsCFacil
         // Retourne les crédits du dictionnaire
         public string GetCredits()
         {
-            return XamlWriter.Save(new NsCEDICT.Credits());
+            return XamlWriter.Save(new Credits());
         }
 
 

@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace SolriLix.Dictionaries.NsCJKVE
 {
     /// <summary>
-    /// The dictionary's source: its name, description and UrlCredits.
+    /// The dictionary's description; CreditsView shows its name, publisher and UrlCredits.
     /// </summary>
     public partial class Credits : UserControl
     {

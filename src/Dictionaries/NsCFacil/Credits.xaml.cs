@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace SolriLix.Dictionaries.NsCFacil
+{
+    /// <summary>
+    /// The dictionary's description; CreditsView shows its name, publisher and UrlCredits.
+    /// </summary>
+    public partial class Credits : UserControl
+    {
+        public Credits()
+        {
+            InitializeComponent();
+        }
+    }
+}
