@@ -71,6 +71,9 @@ namespace SolriLix.Tests
 
             Assert.Equal("../media files/lesson.mp3", relative);
             Assert.Equal(pathMedia, Links.GetAbsolutePath(pathText, relative));
+            // Only a web address stored with the media goes to the shell.
+            Assert.True(Links.IsWebAddress("https://example.org/lesson.mp3"));
+            Assert.False(Links.IsWebAddress(pathMedia));
         }
     }
 }

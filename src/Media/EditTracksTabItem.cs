@@ -260,8 +260,11 @@ namespace SolriLix.Media
 
         private void TryUrl_Click(object sender, RoutedEventArgs e)
         {
-            // The link text is opened with the shell.
-            Process.Start(new ProcessStartInfo(RunUrl.Text) { UseShellExecute = true });
+            // The link text is opened with the shell when it is a web address.
+            if (Links.IsWebAddress(RunUrl.Text))
+            {
+                Process.Start(new ProcessStartInfo(RunUrl.Text) { UseShellExecute = true });
+            }
         }
 
         private string GetTabName()

@@ -36,6 +36,9 @@ namespace SolriLix.Parse {
         [DllImport("Shell32.dll")]
         public static extern IntPtr SHGetFileInfo(string pszPath, uint dwFileAttributes, ref SHFILEINFO psfi, int cbFileInfo, uint uFlags);
 
+        [DllImport("User32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         private const uint SHGFI_ICON = 0x000000100;     // get icon
         private const uint SHGFI_SMALLICON = 0x000000001; // get small icon
         private const uint SHGFI_LARGEICON = 0x000000000; // get large icon
@@ -88,9 +91,10 @@ namespace SolriLix.Parse {
                 imageSource = new BitmapImage(new Uri(@"/Shared/Images/icons/not_found_16.png", UriKind.Relative));
             }
             else {
-                // The native icon handle is not destroyed after conversion.
+                // The bitmap is a copy, so the native icon handle is destroyed after conversion.
                 Icon icon = Icon.FromHandle(fileInfo.hIcon);
                 imageSource = Imaging.CreateBitmapSourceFromHIcon(icon.Handle, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                DestroyIcon(fileInfo.hIcon);
                 // An empty extension is not cached, so files without an extension are looked up
                 // every time.
                 if(extension != null && extension.Length > 0) {

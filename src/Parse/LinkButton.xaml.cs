@@ -88,7 +88,10 @@ namespace SolriLix.Parse
                             TryUpdateLink();
                             break;
                         case DlgMissingDocument.SearchModes.Internet:
-                            OpenLink(m_url);
+                            if (Links.IsWebAddress(m_url))
+                            {
+                                OpenLink(m_url);
+                            }
                             break;
                         default:
                             break;

@@ -42,5 +42,13 @@ namespace SolriLix.Parse {
             return absolutePath;
         }
 
+        /// <summary>
+        /// Tells whether an address stored in a file is an http or https address, the only kind
+        /// handed to the shell.
+        /// </summary>
+        public static bool IsWebAddress (string url) {
+            return Uri.TryCreate(url, UriKind.Absolute, out Uri uri) && (uri.Scheme == Uri.UriSchemeHttp || uri.Scheme == Uri.UriSchemeHttps);
+        }
+
     }
 }

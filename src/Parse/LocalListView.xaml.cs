@@ -93,10 +93,9 @@ namespace SolriLix.Parse
                         }
                         if (parseIndex + parseLength > lengthLimitFirst + lengthLimitLength)
                         {
-                            // This keeps parseLength rather than the end offset minus
-                            // lengthLimitFirst, so the extended span is measured from the first
-                            // overflowing parse's start.
-                            lengthLimitLength = parseLength;
+                            // The extended span runs from the first overflowing parse's start to
+                            // the furthest end reached.
+                            lengthLimitLength = parseIndex + parseLength - lengthLimitFirst;
                         }
                     }
                 }
@@ -123,7 +122,7 @@ namespace SolriLix.Parse
                         }
                         if (parseIndex + parseLength > lengthLimitFirst + lengthLimitLength)
                         {
-                            lengthLimitLength = parseLength;
+                            lengthLimitLength = parseIndex + parseLength - lengthLimitFirst;
                         }
                     }
                 }

@@ -291,7 +291,9 @@ namespace SolriLix.Parse {
 					case DlgMissingDocument.SearchModes.Computer:
 						return GetMediaFile(pathMedia);
 					case DlgMissingDocument.SearchModes.Internet:
-						Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+						if (Links.IsWebAddress(url)) {
+							Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
+						}
 						return null;
 					default:
 						return null;

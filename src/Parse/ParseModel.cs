@@ -35,8 +35,8 @@ namespace SolriLix.Parse {
         /// </summary>
         private Dictionary<string,int> m_cd2e ;
         /// <summary>
-        /// Maps a word as written in the text to the ListAll indexes it matched, separated by
-        /// spaces, for example "3 7".
+        /// Maps "dictionaryRank:word", the word as written in the text, to the ListAll indexes it
+        /// matched in that dictionary, separated by spaces, for example "3 7".
         /// </summary>
         private Dictionary<string, string> m_w2e ;
         /// <summary>
@@ -160,9 +160,11 @@ namespace SolriLix.Parse {
             }
 
             foreach (Block block in rtb.Document.Blocks) {
-                // Every block must be a Paragraph; any other block type makes the cast null and
-                // throws.
-                foreach (Inline inline in (block as Paragraph).Inlines) {
+                // A list, table or section holds no inlines of its own: its plain text is written
+                // as one run.
+                IEnumerable<Inline> inlines = block is Paragraph paragraph ? paragraph.Inlines
+                    : new Inline[] { new Run(XdText.GetStandardText(new TextRange(block.ContentStart, block.ContentEnd).Text.TrimEnd('\r', '\n'))) };
+                foreach (Inline inline in inlines) {
                     if(inline is Run) {
                         XmlText textNode = textOutput.Xml.CreateTextNode((inline as Run).Text);
                         textOutput.Xml.DocumentElement.AppendChild(textNode);
@@ -180,10 +182,9 @@ namespace SolriLix.Parse {
                             sInnerXml = "<track/>";
                         }
                         fragment.InnerXml = sInnerXml;
-                        // Appending a fragment moves its children and returns the fragment, not
-                        // the element. The cast therefore gives null, and the attribute appends
-                        // below depend on that reference.
-                        XmlElement trackNode = textOutput.Xml.DocumentElement.AppendChild(fragment) as XmlElement;
+                        // The fragment's element is appended itself, so the attribute appends
+                        // below reach the <track/> in the document.
+                        XmlElement trackNode = textOutput.Xml.DocumentElement.AppendChild(fragment.FirstChild) as XmlElement;
                         // With a track file, a marker is saved by rank in "n". Otherwise it is
                         // saved by time position in "t", with optional end and silence flags set
                         // to "1".
@@ -223,7 +224,12 @@ namespace SolriLix.Parse {
         public static string GetRawText (RichTextBox rtb) {
             StringBuilder sb = new StringBuilder();
             foreach(Block block in rtb.Document.Blocks) {
-                foreach(Inline inline in (block as Paragraph).Inlines) {
+                // A list, table or section is taken as its plain text.
+                if(!(block is Paragraph paragraph)) {
+                    sb.Append(XdText.GetStandardText(new TextRange(block.ContentStart, block.ContentEnd).Text));
+                    continue;
+                }
+                foreach(Inline inline in paragraph.Inlines) {
                     if(inline is Run) {
                         // Only Run text is kept and normalized; track markers add nothing to the
                         // raw text.
@@ -287,6 +293,7 @@ namespace SolriLix.Parse {
             ListCharsMin = new List<ListEntry>();
             ListAll = new List<ListEntry>();
             PosInfo = new Dictionary<int, string>();
+            FirstValidPosition = -1;
 
             m_cd2e = new Dictionary<string, int>();
             m_w2e = new Dictionary<string, string>();
@@ -364,8 +371,8 @@ namespace SolriLix.Parse {
             // it is not looked up again.
             if(m_hWordsPerDictionary.Contains(cm)) {
                 // Le caractère appartient à un mot déjà reconnu : on génère PosInfo.
-                if(m_w2e.ContainsKey(wRaw)) {
-                    AddInfo(wRaw);
+                if(m_w2e.ContainsKey(cm)) {
+                    AddInfo(cm);
                 }
                 return;
             }
@@ -391,7 +398,8 @@ namespace SolriLix.Parse {
             #endregion
         }
 
-        private void AddEntries (IChineseDictionary cdx, string w, int[] ids) {
+        private void AddEntries (IChineseDictionary cdx, string wRaw, int[] ids) {
+            string w = m_rankActiveDictionary.ToString() + ":" + wRaw;
             foreach(int id in ids) {
                 string sCDId = m_rankActiveDictionary.ToString() + ":" + id.ToString();
                 // An entry already listed through another word form gets only a new position and
@@ -423,7 +431,7 @@ namespace SolriLix.Parse {
                     // Enregistrer le numéro résultat dans le dictionnaire m_cd2e à l'entrée Dictionnaire/Id
                     m_cd2e[sCDId] = iAll;
 
-                    // Stocker le mot w dans le dictionnaire m_w2e avec IndexAll comme data.
+                    // Stocker le mot w (rang:mot) dans le dictionnaire m_w2e avec IndexAll comme data.
                     if(m_w2e.ContainsKey(w)) {
                         m_w2e[w] += " " + iAll.ToString();
                     }
@@ -447,8 +455,7 @@ namespace SolriLix.Parse {
                     }
                     // Enregistrer la première position valide du texte
                     if(FirstValidPosition < 0) {
-                        // Stays at the position of the first entry found and is not reset by a
-                        // later ScanText.
+                        // Stays at the position of the first entry found in this scan.
                         FirstValidPosition = m_pos;
                     }
                 }
