@@ -127,7 +127,8 @@ namespace SolriLix
 
 		public void Dispose()
 		{
-
+			IndexStream?.Dispose();
+			ContentStream?.Dispose();
 		}
 	}
 

@@ -145,6 +145,8 @@ namespace SolriLix
 
         public void Dispose()
         {
+            IndexStream?.Dispose();
+            ContentStream?.Dispose();
         }
     }
 }

@@ -152,6 +152,8 @@ namespace SolriLix
 
         public void Dispose()
         {
+            IndexStream?.Dispose();
+            ContentStream?.Dispose();
         }
     }
 }

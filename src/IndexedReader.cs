@@ -163,6 +163,8 @@ namespace SolriLix
 
 		public void Dispose()
 		{
+			m_indexStream?.Dispose();
+			m_contentStream?.Dispose();
 		}
 
 		public string Read(int id)

@@ -32,6 +32,8 @@ namespace SolriLix
 			// is read.
 			if (0xD800 <= n && n <= 0xDBFF)
 			{
+				if (s.Length < 2)
+					return 0;
 				int nH = s[0];
 				int nL = s[1];
 				n = ((nH - 0xD800) << 10) + 0x10000 + nL - 0xDC00;

@@ -44,7 +44,7 @@ namespace SolriLix.Tests
 
             var wic = new string[0x570B - 0x2E80 + 1];
             wic['中' - 0x2E80] = "021 1\t1";
-            wic['国' - 0x2E80] = "010 2\t2";
+            wic['国' - 0x2E80] = "010 2 guo2\t2";
             wic['國' - 0x2E80] = "012 0\t2";
             WriteIndexed("wic_cb", wic);
             // 丯囼 shares 中国's hash bucket.
@@ -143,6 +143,16 @@ namespace SolriLix.Tests
             Assert.Equal(2, dict.GetIdWordTraditional("國"));
             Assert.Equal(3, dict.GetIdWordTraditional("中國"));
             Assert.Equal(3, dict.GetIdWordSimplified("中国"));
+        }
+
+        [Fact]
+        public void Pinyin_NumberedTonesGetTheirMarks()
+        {
+            var pinyin = new PinyinEncoding();
+
+            Assert.Equal("nĭ hăo", pinyin.Standardize("ni3 hao3"));
+            // The mark of üe goes on the e, for n as for l.
+            Assert.Equal("nüè lüè", pinyin.Standardize("nu:e4 lüe4"));
         }
 
         [Fact]

@@ -41,6 +41,10 @@ namespace SolriLix.Tests
             Assert.Equal("world", reader.Read(1));
             Assert.Null(reader.Read(2));
             Assert.Null(reader.Read(3));
+            // Once disposed, the reader holds neither file open.
+            reader.Dispose();
+            new FileStream(m_dir + "\\words.dat", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
+            new FileStream(m_dir + "\\words_x.dat", FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
         }
 
         [Fact]

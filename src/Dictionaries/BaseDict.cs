@@ -74,7 +74,8 @@ namespace SolriLix.Dictionaries
         else
         {
           int start = iposSp + 1;
-          int iposTab = wic.IndexOf('\t', start);
+          // The simplified id ends at the next space, before the pinyin, or at the tab.
+          int iposTab = wic.IndexOfAny(new[] { ' ', '\t' }, start);
           string s;
           if (iposTab >= 0)
           {

@@ -872,10 +872,9 @@ namespace SolriLix.Lookup
 							break;
 						}
 					}
-					// If any character is unknown to every dictionary, the whole Kangxi section is
-					// dropped, not just that character.
+					// A character unknown to every dictionary is skipped, as in traditional mode.
 					if (idFounds == null)
-						return null;
+						continue;
 
 					var traditionals = new HashSet<string>();
 					foreach (int idFound in idFounds)

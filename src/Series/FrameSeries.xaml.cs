@@ -95,29 +95,29 @@ namespace SolriLix.Series
                 {
                     case "phon858":
                         // The list receives the whole query string, not only its type, and keeps
-                        // it so its button can show it again later. It gets it before SelectItem
+                        // it so its button can show it again later. It gets it before SelectItemAsync
                         // refreshes it.
                         Phon858.Query = m_query;
-                        SelectItem(Phon858, BtnPhon858, true);
+                        await SelectItemAsync(Phon858, BtnPhon858, true);
                         break;
                     case "etym177":
                         Etym177.Query = m_query;
-                        SelectItem(Etym177, BtnEtym177, true);
+                        await SelectItemAsync(Etym177, BtnEtym177, true);
                         break;
                     case "kangxi214":
                         Kangxi214.Query = m_query;
-                        SelectItem(Kangxi214, BtnKangxi214, true);
+                        await SelectItemAsync(Kangxi214, BtnKangxi214, true);
                         break;
                     case "wieger_series":
-                        SelectItem(WiegerSeries, BtnWiegerSeries, true);
+                        await SelectItemAsync(WiegerSeries, BtnWiegerSeries, true);
                         WiegerSeries.ShowSeries(m_query);
                         break;
                     case "howell_series":
-                        SelectItem(HowellSeries, BtnHowellSeries, true);
+                        await SelectItemAsync(HowellSeries, BtnHowellSeries, true);
                         HowellSeries.ShowSeries(m_query);
                         break;
                     case "kangxi_series":
-                        SelectItem(KangxiSeries, BtnKangxiSeries, true);
+                        await SelectItemAsync(KangxiSeries, BtnKangxiSeries, true);
                         KangxiSeries.ShowSeries(m_query);
                         break;
                 }
@@ -192,7 +192,7 @@ namespace SolriLix.Series
         //////////////////////////////
         /// Section: Private functions
         /// ///////////////////////////
-        private void SelectItem(UserControl item, Button btnItem, bool showLang)
+        private async Task SelectItemAsync(UserControl item, Button btnItem, bool showLang)
         {
             // The previous list is cleared before the new one is shown. Reselecting the same list
             // clears it and shows it again in one pass.
@@ -209,7 +209,7 @@ namespace SolriLix.Series
             else
                 BtnFR.Visibility = BtnEN.Visibility = Visibility.Collapsed;
             Header.Update(m_query);
-            (item as Contracts.IUpdate).UpdateAsync();
+            await (item as Contracts.IUpdate).UpdateAsync();
         }
         private void ClearItem(UserControl item, Button btnItem)
         {

@@ -1,3 +1,4 @@
+using System.Security;
 using System.Text;
 using System.Windows;
 using System.Windows.Markup;
@@ -55,7 +56,7 @@ namespace SolriLix.Dictionaries.NsCJKVE
                 // the new entry's fields.
                 GetIndexEntry(refID, entryRef);
 
-                builder.Append("<similar w='" + entryRef.Traditional + "' zh='" + entryRef.Traditional + "' pinyin='" + entryRef.Pinyin + "' meaning='" + entryRef.Meaning + "' link='app://show_word?t=" + entryRef.Traditional + "&amp;s=" + entryRef.Simplified + "' />");
+                builder.Append("<similar w='" + entryRef.Traditional + "' zh='" + entryRef.Traditional + "' pinyin='" + SecurityElement.Escape(entryRef.Pinyin) + "' meaning='" + SecurityElement.Escape(entryRef.Meaning) + "' link='app://show_word?t=" + entryRef.Traditional + "&amp;s=" + entryRef.Simplified + "' />");
             }
 
             // All "</w>" tags are stripped so the list lands inside the word element; a single one

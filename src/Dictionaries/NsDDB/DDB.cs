@@ -1,3 +1,4 @@
+using System.Security;
 using System.Text;
 using System.Windows;
 using System.Windows.Markup;
@@ -56,7 +57,7 @@ namespace SolriLix.Dictionaries.NsDDB
                 // <similar> element with whatever fields the new entry holds.
                 GetIndexEntry(refID, entryRef);
 
-                builder.Append("<similar w='" + entryRef.Traditional + "' zh='" + entryRef.Traditional + "' pinyin='" + entryRef.Pinyin + "' meaning='" + entryRef.Meaning + "' link='app://show_word?t=" + entryRef.Traditional + "&amp;s=" + entryRef.Simplified + "' />");
+                builder.Append("<similar w='" + entryRef.Traditional + "' zh='" + entryRef.Traditional + "' pinyin='" + SecurityElement.Escape(entryRef.Pinyin) + "' meaning='" + SecurityElement.Escape(entryRef.Meaning) + "' link='app://show_word?t=" + entryRef.Traditional + "&amp;s=" + entryRef.Simplified + "' />");
             }
 
             // Every "</w>" is removed so the list can be appended inside the word element; one
