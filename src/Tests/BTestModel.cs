@@ -79,8 +79,8 @@ namespace SolriLix.Tests
 
         /// <summary>
         /// Picks four meanings from distinct words, none equal to the tested word. Each loop needs
-        /// enough distinct Chinese values in the raw list to end, and stepping by 23 reaches every
-        /// entry only when the count shares no factor with 23.
+        /// enough distinct Chinese values in the raw list to end; NextPosDummy's stride reaches
+        /// every entry unless the count is a multiple of 23.
         /// </summary>
         private void GetDummies(BEntry e)
         {
@@ -154,9 +154,10 @@ namespace SolriLix.Tests
 
         private int NextPosDummy()
         {
-            // Fixed stride of 23 through the raw list, wrapping at its count. With 50 entries,
-            // position 40 goes to 13.
-            return (m_posDummy + 23) % m_countDummies;
+            // Stride of 23 through the raw list, wrapping at its count. With 50 entries, position
+            // 40 goes to 13. A count that is a multiple of 23 takes a stride of 24, so the steps
+            // still reach at least 23 entries.
+            return (m_posDummy + (m_countDummies % 23 == 0 ? 24 : 23)) % m_countDummies;
         }
 
         private void Add(string text, int index, int correctChoice)

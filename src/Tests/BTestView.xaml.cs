@@ -44,9 +44,10 @@ namespace SolriLix.Tests
 
         private async void Border_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Reads the list's selected item, which must already be set when the click ends on a
-            // row.
-            int choice = (ListChoices.SelectedItem as BChoice).Choice;
+            // Reads the list's selected item; a release with no row selected is ignored.
+            if (!(ListChoices.SelectedItem is BChoice selected))
+                return;
+            int choice = selected.Choice;
 
             await CheckAnswerAsync(choice);
         }
