@@ -349,8 +349,8 @@ namespace SolriLix.Parse {
                 // Remplir la liste ListCharsMin avec les caractères non exclusifs d'un mot
                 foreach(ListEntry entry in ListAll) {
                     // ListCharsMin holds single-character entries that never appear inside a
-                    // matched multi-character word.
-                    if(entry.Traditional.Length <= 1 && !m_hWordChars.Contains(entry.Traditional)) {
+                    // matched multi-character word, in either form as written in the text.
+                    if(entry.Traditional.Length <= 1 && !m_hWordChars.Contains(entry.Traditional) && !m_hWordChars.Contains(entry.Simplified)) {
                         ListCharsMin.Add(entry);
                     }
                 }
