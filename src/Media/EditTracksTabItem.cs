@@ -183,7 +183,10 @@ namespace SolriLix.Media
             string pathOld = Model.FullPath;
             Model.FullPath = path;
             Model.DTB.SetMedia(Model.FullPath, Model.PathMedia, RunUrl.Text);
-            Model.DTB.SetTracks(mediaBoard.Tracks);
+            // The board holds the file's tracks only once its media has opened; until then the
+            // saved tracks are kept.
+            if (mediaBoard.Duration > 0)
+                Model.DTB.SetTracks(mediaBoard.Tracks);
             Model.SaveAs(path);
             Model.IsMediaChanged = false;
 
