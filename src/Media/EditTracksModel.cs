@@ -10,24 +10,24 @@ namespace SolriLix.Media
     {
         public string FullPath;
         public string PathMedia;
-        public XdTracks DTB;
+        public XdTracks DocTracks;
         public bool IsMediaChanged;
         public bool IsMediaInited;
 
         public EditTracksModel(string key, int docIndex, string icon, string pathTracks) : base(key, docIndex, null, icon)
         {
             FullPath = pathTracks;
-            DTB = pathTracks != null ? XdTracks.CreateTracksByPath(pathTracks) : XdTracks.CreateTracksEmpty();
+            DocTracks = pathTracks != null ? XdTracks.CreateTracksByPath(pathTracks) : XdTracks.CreateTracksEmpty();
         }
 
         public void Save()
         {
-            DTB.Xml.Save(FullPath);
+            DocTracks.Xml.Save(FullPath);
         }
 
         public void SaveAs(string path)
         {
-            DTB.Xml.Save(path);
+            DocTracks.Xml.Save(path);
         }
     }
 }

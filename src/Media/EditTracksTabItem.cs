@@ -47,7 +47,7 @@ namespace SolriLix.Media
                 mediaBoard.IsEnabled = true;
                 mediaBoard.Opacity = 1.0;
 
-                Model.PathMedia = Model.DTB.GetMedia(Model.FullPath, out string Url);
+                Model.PathMedia = Model.DocTracks.GetMedia(Model.FullPath, out string Url);
                 // The media path is shown relative to the track file and in full in the tooltip.
                 // MediaFile_Click shows only the file name.
                 TbPathMedia.Text = Links.GetRelativePath(Model.FullPath, Model.PathMedia);
@@ -104,7 +104,7 @@ namespace SolriLix.Media
             Model.IsMediaInited = true;
 
             // Items with a negative position are skipped unless they mark an end.
-            foreach (Item item in Model.DTB.GetTracks())
+            foreach (Item item in Model.DocTracks.GetTracks())
                 if (item.Position >= 0 || item.IsEnd)
                     mediaBoard.AddTrack(item.Position, item.IsEnd, item.IsSilence);
             // There is always at least one track, at position 0.
@@ -175,18 +175,18 @@ namespace SolriLix.Media
         }
 
         /// <summary>
-        /// Writes the media path, the link and the board's current tracks into DTB, then saves the
-        /// model to path and clears the unsaved flag.
+        /// Writes the media path, the link and the board's current tracks into DocTracks, then saves
+        /// the model to path and clears the unsaved flag.
         /// </summary>
         protected virtual bool SaveAs(string path)
         {
             string pathOld = Model.FullPath;
             Model.FullPath = path;
-            Model.DTB.SetMedia(Model.FullPath, Model.PathMedia, RunUrl.Text);
+            Model.DocTracks.SetMedia(Model.FullPath, Model.PathMedia, RunUrl.Text);
             // The board holds the file's tracks only once its media has opened; until then the
             // saved tracks are kept.
             if (mediaBoard.Duration > 0)
-                Model.DTB.SetTracks(mediaBoard.Tracks);
+                Model.DocTracks.SetTracks(mediaBoard.Tracks);
             Model.SaveAs(path);
             Model.IsMediaChanged = false;
 

@@ -495,7 +495,7 @@ namespace SolriLix.Xml
                     App.TabModels.GetKey(ViewTypes.EditTracks, pathTracks), 0,
                     "/Shared/Images/icons/media_pale_16.png",
                     pathTracks);
-                editTracksModel.DTB.SetMedia(pathTracks, pathMedia, url);
+                editTracksModel.DocTracks.SetMedia(pathTracks, pathMedia, url);
                 if (save)
                 {
                     editTracksModel.Save();
