@@ -65,8 +65,8 @@ namespace SolriLix.Parse
                 char c = RawText[index];
                 // Characters below 13312 or past the end of the table are copied unchanged, so the
                 // index into SimplifiedChars stays in range.
-                if (c >= 13312 && (int)c - 13312 < App.SimplifiedChars.Length)
-                    stringBuilder.Append(App.SimplifiedChars[(int)c - 13312]);
+                if (c >= 13312 && c - 13312 < App.SimplifiedChars.Length)
+                    stringBuilder.Append(App.SimplifiedChars[c - 13312]);
                 else
                     stringBuilder.Append(c);
             }
@@ -114,7 +114,7 @@ namespace SolriLix.Parse
                 {
                     // Enabled only if at least one character would actually change, so an
                     // already-simplified text leaves the command disabled.
-                    if (c >= 13312 && (int)c - 13312 < App.SimplifiedChars.Length && App.SimplifiedChars[(int)c - 13312] != c)
+                    if (c >= 13312 && c - 13312 < App.SimplifiedChars.Length && App.SimplifiedChars[c - 13312] != c)
                     {
                         e.CanExecute = true;
                         return;
