@@ -187,8 +187,7 @@ namespace SolriLix.Parse
                     // space-separated entry is parsed as comma-separated fields.
                     foreach (string entry in entries.Split(whitespace))
                     {
-                        char[] separators = new char[] { ',' };
-                        string[] fields = entry.Split(separators);
+                        string[] fields = entry.Split(',');
                         int.Parse(fields[0]);
                         int position = int.Parse(fields[1]);
                         int length = int.Parse(fields[2]);

@@ -45,21 +45,18 @@ namespace SolriLix.Parse
             bool isSameOpening;
             if (!IsNewScan)
             {
-                bool? isCharsMin = m_isCharsMin;
-                bool isChecked = IsCharsMin.IsChecked.Value;
-                // A first call (m_isCharsMin still null) counts as a new opening, because HasValue
-                // is false.
-                isSameOpening = isCharsMin.GetValueOrDefault() == isChecked & isCharsMin.HasValue;
+                // A first call (m_isCharsMin still null) counts as a new opening, because null
+                // never equals the checkbox state.
+                isSameOpening = m_isCharsMin == IsCharsMin.IsChecked.Value;
             }
             else
                 isSameOpening = false;
-            bool IsNotNewOpening = isSameOpening;
             // Remembered after the comparison, so the next call compares against this state.
             m_isCharsMin = IsCharsMin.IsChecked;
 
             // ** Update Lists
 
-            if (!IsNotNewOpening)
+            if (!isSameOpening)
             {
                 DataGridLeft.ItemsSource = ParseModel.ListWords;
                 // The right list shows either the minimal or the full character set, following the
@@ -74,7 +71,7 @@ namespace SolriLix.Parse
                 IsNewScan = false;
             }
 
-            if (!IsNotNewOpening || IsNewFilter)
+            if (!isSameOpening || IsNewFilter)
             {
                 SmartDataGrid.SetFilter(DataGridLeft);
                 SmartDataGrid.SetFilter(DataGridRight);
