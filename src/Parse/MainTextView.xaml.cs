@@ -147,14 +147,14 @@ namespace SolriLix.Parse {
 						// count UTF-16 units.
 						if (0xD800 <= c && c <= 0xDBFF) {
 							text = xText.Substring(i, 2);
-							Hanzi hyperlink = new Hanzi(text, offset + i);
-							hyperlink.MouseEnter += OnMouseEnter;
-							paragraph.Inlines.Add(hyperlink);
+							Hanzi hanzi = new Hanzi(text, offset + i);
+							hanzi.MouseEnter += OnMouseEnter;
+							paragraph.Inlines.Add(hanzi);
 							++i;
 						} else {
-							Hanzi hyperlink = new Hanzi(text, offset + i);
-							hyperlink.MouseEnter += OnMouseEnter;
-							paragraph.Inlines.Add(hyperlink);
+							Hanzi hanzi = new Hanzi(text, offset + i);
+							hanzi.MouseEnter += OnMouseEnter;
+							paragraph.Inlines.Add(hanzi);
 						}
 					}
 					offset += xText.Length;
@@ -381,8 +381,8 @@ namespace SolriLix.Parse {
 							TextPointer ds = Document.ContentStart.GetPositionAtOffset(m_offsetStarts[currentPosition]);
 							DocumentView.CaretPosition = ds;
 							ds = ds.GetNextInsertionPosition(LogicalDirection.Forward);
-							Hanzi hyperlink = ds.Parent as Hanzi;
-							await SetFixedSelAsync(hyperlink);
+							Hanzi hanzi = ds.Parent as Hanzi;
+							await SetFixedSelAsync(hanzi);
 							DocumentView.Focus();
 							return;
 						}

@@ -35,16 +35,16 @@ namespace SolriLix.Parse
 
         private void OnEnterClose(object sender, RoutedEventArgs e)
         {
-            Hyperlink sender2 = e.OriginalSource as Hyperlink;
+            Hyperlink hyperlink = e.OriginalSource as Hyperlink;
 
-            ((((sender2.Inlines.FirstInline as InlineUIContainer).Child as Image).Source)) = new BitmapImage(new Uri("pack://application:,,,/Shared/Images/popup/closeMedium.png"));
+            ((hyperlink.Inlines.FirstInline as InlineUIContainer).Child as Image).Source = new BitmapImage(new Uri("pack://application:,,,/Shared/Images/popup/closeMedium.png"));
         }
 
         private void OnLeaveClose(object sender, RoutedEventArgs e)
         {
-            Hyperlink sender2 = e.OriginalSource as Hyperlink;
+            Hyperlink hyperlink = e.OriginalSource as Hyperlink;
 
-            ((((sender2.Inlines.FirstInline as InlineUIContainer).Child as Image).Source)) = new BitmapImage(new Uri("pack://application:,,,/Shared/Images/popup/close.png"));
+            ((hyperlink.Inlines.FirstInline as InlineUIContainer).Child as Image).Source = new BitmapImage(new Uri("pack://application:,,,/Shared/Images/popup/close.png"));
         }
 
         /// <summary>
