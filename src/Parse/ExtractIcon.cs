@@ -75,7 +75,7 @@ namespace SolriLix.Parse {
             // Icône du fichier existe.
             SHGetFileInfo(path, 0, ref fileInfo, Marshal.SizeOf(fileInfo), fileInfoFlags);
             // ne fonctionne pas quand le fichier n'existe pas. On invente un fichier. 
-            if(fileInfo.hIcon == (IntPtr)0 && path != null) {
+            if(fileInfo.hIcon == IntPtr.Zero && path != null) {
                 // A copy is made under a fixed sample name with the same extension, and the icon
                 // is read from that copy. File.Copy throws if the source file cannot be read.
                 string sTempPath = (Application.Current as App).AppData + @"\icons\sample" + Path.GetExtension(path);
@@ -83,7 +83,7 @@ namespace SolriLix.Parse {
                 SHGetFileInfo(sTempPath, 0, ref fileInfo, Marshal.SizeOf(fileInfo), fileInfoFlags);
             }
             ImageSource imageSource;
-            if(fileInfo.hIcon == (IntPtr)0) {
+            if(fileInfo.hIcon == IntPtr.Zero) {
                 // A null path always ends in this fallback image, whatever the shell returned.
                 imageSource = new BitmapImage(new Uri(@"/Shared/Images/icons/not_found_16.png", UriKind.Relative));
             }
