@@ -371,7 +371,7 @@ namespace SolriLix
 
             // The concrete CFacil instance is kept on the wrapper so that CheckUpdates can call
             // CheckVersionAsync on it.
-            AddDictionary("cfacil", cfacil).P = cfacil;
+            AddDictionary("cfacil", cfacil).Plugin = cfacil;
         }
 
         ChineseDictionary AddDictionary
@@ -449,7 +449,7 @@ namespace SolriLix
                     // Registered dictionaries that are not opened are left out silently.
                     if (cd.IsOpened)
                     {
-                        ListDictionaries.Add(cd.X);
+                        ListDictionaries.Add(cd.Dictionary);
                     }
                 }
             }
@@ -521,7 +521,7 @@ namespace SolriLix
 
                     if (cd.IsOpened)
                     {
-                        ListDictionaries.Add(cd.X);
+                        ListDictionaries.Add(cd.Dictionary);
                     }
                 }
             }
@@ -1441,7 +1441,7 @@ namespace SolriLix
             {
                 // This runs only when the optional dictionary was installed and registered at
                 // startup.
-                ChineseDictionaries["cfacil"].P.CheckVersionAsync();
+                ChineseDictionaries["cfacil"].Plugin.CheckVersionAsync();
             }
         }
 

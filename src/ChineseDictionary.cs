@@ -9,18 +9,18 @@ namespace SolriLix
     /// </summary>
     public class ChineseDictionary
     {
-        public IChineseDictionary X { get; }
+        public IChineseDictionary Dictionary { get; }
 
         /// <summary>
         /// The dictionary as a plug-in that checks its own updates, when it is one.
         /// </summary>
-        public IChineseDictionaryPlugin P { get; set; }
+        public IChineseDictionaryPlugin Plugin { get; set; }
 
         public bool IsOpened { get; private set; }
 
-        public ChineseDictionary(string key, IChineseDictionary x)
+        public ChineseDictionary(string key, IChineseDictionary dictionary)
         {
-            X = x;
+            Dictionary = dictionary;
         }
 
         /// <summary>
@@ -31,7 +31,7 @@ namespace SolriLix
         {
             try
             {
-                IsOpened = X.Open();
+                IsOpened = Dictionary.Open();
             }
             catch (Exception)
             {

@@ -97,7 +97,7 @@ namespace SolriLix.Tests
 
             Assert.Equal(opens, dictionary.Open());
             Assert.Equal(opens, dictionary.IsOpened);
-            Assert.Same(x, dictionary.X);
+            Assert.Same(x, dictionary.Dictionary);
         }
 
         public class FakeDictionary : DispatchProxy

@@ -21,13 +21,13 @@ namespace SolriLix.Credits
 
             foreach (ChineseDictionary cd in App.ChineseDictionaries.Values.Where(d => d.IsOpened))
             {
-                string url = cd.X.UrlCredits;
+                string url = cd.Dictionary.UrlCredits;
                 var link = new Hyperlink(new Run(url));
                 link.Click += (sender, e) => Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
 
-                ListCredits.Children.Add(new TextBlock(new Bold(new Run(cd.X.Name))) { FontSize = 18, Margin = new Thickness(0, 10, 0, 0) });
-                ListCredits.Children.Add(new TextBlock(new Run(FindResource("s_CreditsPublisher") + " " + cd.X.Publisher)));
-                ListCredits.Children.Add(XamlReader.Parse(cd.X.GetCredits()) as UIElement);
+                ListCredits.Children.Add(new TextBlock(new Bold(new Run(cd.Dictionary.Name))) { FontSize = 18, Margin = new Thickness(0, 10, 0, 0) });
+                ListCredits.Children.Add(new TextBlock(new Run(FindResource("s_CreditsPublisher") + " " + cd.Dictionary.Publisher)));
+                ListCredits.Children.Add(XamlReader.Parse(cd.Dictionary.GetCredits()) as UIElement);
                 ListCredits.Children.Add(new TextBlock(link));
             }
         }

@@ -497,7 +497,7 @@ namespace SolriLix.Lookup
 				if (dictName != null)
 				{
 					// An unknown dictionary ID throws here.
-					IChineseDictionary dict = App.ChineseDictionaries[dictName].X;
+					IChineseDictionary dict = App.ChineseDictionaries[dictName].Dictionary;
 					idFounds = dict.GetIdEntriesMain(word);
 					if (idFounds == null)
 						return;

@@ -28,7 +28,7 @@ namespace SolriLix.Options
                     // Clicking the name selects the row, clicking the box checks it.
                     var row = new StackPanel { Orientation = Orientation.Horizontal, Tag = key };
                     row.Children.Add(new CheckBox { IsChecked = active.Contains(key), Margin = new Thickness(0, 0, 5, 0) });
-                    row.Children.Add(new TextBlock { Text = App.ChineseDictionaries[key].X.Name });
+                    row.Children.Add(new TextBlock { Text = App.ChineseDictionaries[key].Dictionary.Name });
                     ListDictionaries.Items.Add(row);
                 }
             }

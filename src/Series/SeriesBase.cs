@@ -279,7 +279,7 @@ namespace SolriLix.Series
                 {
                     // With a named dictionary, an unknown word stops here and nothing is shown;
                     // without one, the first dictionary that knows the word wins.
-                    var nav = App.ChineseDictionaries[dict].X;
+                    var nav = App.ChineseDictionaries[dict].Dictionary;
                     int[] idEntries = nav.GetIdEntriesMain(w);
                     if (idEntries == null)
                     {
