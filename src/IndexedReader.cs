@@ -9,7 +9,7 @@ namespace SolriLix
 	/// Reads raw byte entries from name.dat through the index name_x.dat in the data directory;
 	/// nothing is decoded or shifted.
 	/// </summary>
-	public class IndexedReader_1 : IDisposable
+	public class RawIndexedReader : IDisposable
 	{
 		string m_name;
 		BinaryReader Index;
@@ -23,14 +23,14 @@ namespace SolriLix
 		/// </summary>
 		private App App = Application.Current as App;
 
-		private IndexedReader_1(string name)
+		private RawIndexedReader(string name)
 		{
 			m_name = name;
 		}
 
-		public static IndexedReader_1 Create(string name)
+		public static RawIndexedReader Create(string name)
 		{
-			IndexedReader_1 res = new IndexedReader_1(name);
+			RawIndexedReader res = new RawIndexedReader(name);
 			res.Init();
 			return res;
 		}
