@@ -1083,11 +1083,10 @@ namespace SolriLix.Lookup
 				var matches = new int[n];
 				for (int i = 0; i < n; ++i)
 					matches[i] = int.Parse(matchWords[i]);
-				int[] idMatches = matches;
 
 				// Dictionary App.B gets class B for its rows, every other dictionary class C.
 				string isb = cd == App.B ? "B" : "C";
-				foreach (int idMatch in idMatches)
+				foreach (int idMatch in matches)
 				{
 					// The header is written on the first match, even if that match turns out to be
 					// a duplicate.

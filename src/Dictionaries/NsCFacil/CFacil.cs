@@ -346,7 +346,7 @@ namespace SolriLix.Dictionaries.NsCFacil
             if (w == null || w.Length != 1)
                 return null;
 
-            int code = (int)w[0];
+            int code = w[0];
             // The folder is the code's high byte and the file is the full code in hex; for
             // example, 0x4E2D gives "4E/4E2D".
             return String.Format(@"{1:X}/{0:X}", code, code / 256);
