@@ -46,7 +46,7 @@ namespace SolriLix.Lookup
 
 			// The page is rebuilt only when the word or the variant setting changed since the last
 			// build; otherwise only the font size is reapplied.
-			if (!m_updates.IsValidData(m_traditional, m_simplified) || !m_updates.IsValidVariants())
+			if (!m_context.IsValidData(m_traditional, m_simplified) || !m_context.IsValidVariants())
 			{
 				// Extras are reset before the dictionaries are queried because GetItemMisc and
 				// GetItemContainedIn read what GetHtmlDictionariesAsync stored; keep this order.
@@ -72,8 +72,8 @@ namespace SolriLix.Lookup
 			// Applied on every update because a reused page keeps no font size of its own when the
 			// setting changed.
 			SetFontSize(Settings.Default.SizeLookup + "%");
-			m_updates.SetData(m_traditional, m_simplified);
-			m_updates.SetVariants();
+			m_context.SetData(m_traditional, m_simplified);
+			m_context.SetVariants();
 		}
 
 		async Task<string> GetHtmlDictionariesAsync()
@@ -299,7 +299,7 @@ namespace SolriLix.Lookup
 		string GetItemAnagrams()
 		{
 			bool isFirst = true;
-			var sons = new HashSet<string>();
+			var added = new HashSet<string>();
 			var sb = new StringBuilder();
 
 			foreach (IChineseDictionary cd in App.ListDictionaries)
@@ -320,9 +320,9 @@ namespace SolriLix.Lookup
 					string[] words = anagram.Value.Split();
 					foreach (string word in words)
 					{
-						if (!sons.Contains(word))
+						if (!added.Contains(word))
 						{
-							sons.Add(word);
+							added.Add(word);
 							if (isFirst)
 							{
 								isFirst = false;
@@ -344,7 +344,7 @@ namespace SolriLix.Lookup
 		}
 
 		readonly App App = Application.Current as App;
-		readonly LookupContext m_updates = new LookupContext();
+		readonly LookupContext m_context = new LookupContext();
 
 		public LookupView()
 		{
@@ -419,7 +419,7 @@ namespace SolriLix.Lookup
 				PlayFile(query);
 				break;
 			case "show_word":
-				await App_ShowWordAsync(query);
+				await ShowWordAsync(query);
 				break;
 			case "search":
 				await App.ShowViewSearchAsync(query);
@@ -470,7 +470,7 @@ namespace SolriLix.Lookup
 			MediaElement.Source = new Uri(uri);
 		}
 
-		async Task App_ShowWordAsync(string query)
+		async Task ShowWordAsync(string query)
 		{
 			var args = SeriesTools.GetValues(query);
 
@@ -1085,7 +1085,7 @@ namespace SolriLix.Lookup
 					matches[i] = int.Parse(matchWords[i]);
 
 				// Dictionary App.B gets class B for its rows, every other dictionary class C.
-				string isb = cd == App.B ? "B" : "C";
+				string dictClass = cd == App.B ? "B" : "C";
 				foreach (int idMatch in matches)
 				{
 					// The header is written on the first match, even if that match turns out to be
@@ -1111,9 +1111,9 @@ namespace SolriLix.Lookup
 					(
 						"<tr>" +
 							"<td style='padding-right:0em; vertical-align:top; padding-top:.4em;'><a style='display:inline-block; width:100%; height:100%; text-align:center;'" + href + " title='" + cd.Name + "'><span class='list_dict'>" + cd.ShortName + "</span></a></td>" +
-							"<td style='min-width:5em; max-width:10em; padding-right:2em; vertical-align:top;'><a style='display:inline-block; width:100%; height:100%;'" + href + "><span class='list_chinese " + isb + "'>" + HtmlText(word) + "</span></a></td>" +
+							"<td style='min-width:5em; max-width:10em; padding-right:2em; vertical-align:top;'><a style='display:inline-block; width:100%; height:100%;'" + href + "><span class='list_chinese " + dictClass + "'>" + HtmlText(word) + "</span></a></td>" +
 							"<td style='min-width:5em; max-width:10em; padding-right:2em; vertical-align:top; padding-top:.4em;'><a style='display:inline-block; width:100%; height:100%;'" + href + "><span class='list_pinyin'>" + HtmlText(indexEntry.Pinyin) + "</span></a></td>" +
-							"<td style='vertical-align:top; padding-top:.3em;'><a class='list_a'" + href + "><span class='list_meaning " + isb + "'>" + indexEntry.Meaning + "</span></a></td>" +
+							"<td style='vertical-align:top; padding-top:.3em;'><a class='list_a'" + href + "><span class='list_meaning " + dictClass + "'>" + indexEntry.Meaning + "</span></a></td>" +
 						"</tr>"
 					);
 
