@@ -826,8 +826,8 @@ namespace SolriLix.Lookup
 		{
 			if (c < '㐀' || c > '\u9fa5')
 				return false;
-			int inews = c * 12853 % 27779;
-			return !string.IsNullOrEmpty(App.m_iwn.Read(inews));
+			int idRecord = c * 12853 % 27779;
+			return !string.IsNullOrEmpty(App.m_iwn.Read(idRecord));
 		}
 
 		void ToggleLangWieger()

@@ -81,19 +81,19 @@ namespace SolriLix.Series
                 return false;
             // The index comes from the same formula IsWiegerInfo uses, so a character that passed
             // IsWiegerInfo reads the same record here; change both together.
-            int inews = v * 12853 % 27779;
-            string one = iwn.Read(inews);
-            if (string.IsNullOrEmpty(one))
+            int idRecord = v * 12853 % 27779;
+            string record = iwn.Read(idRecord);
+            if (string.IsNullOrEmpty(record))
                 return false;
 
             int numVar = 0;
             // The record is a run of chunks, each preceded by one character holding its length, so
             // numVar always lands on the next length character; a wrong length throws in
             // Substring.
-            while (numVar < one.Length)
+            while (numVar < record.Length)
             {
-                int len = (one[numVar++] - '一') % 128;
-                string chunk = one.Substring(numVar, len);
+                int len = (record[numVar++] - '一') % 128;
+                string chunk = record.Substring(numVar, len);
                 numVar += len;
 
                 int c = (chunk[0] - '一') % 1024;
@@ -120,10 +120,10 @@ namespace SolriLix.Series
                 // ipost characters after the code form the key phrase; any character left after
                 // them carries a phonetic number.
                 string sutf8 = chunk.Substring(1, ipost);
-                var no = new System.Text.StringBuilder();
-                foreach (char one_c in sutf8)
-                    no.Append((char) ((one_c - '一' + 2) % 26 + 'A'));
-                sutf8 = no.ToString();
+                var letters = new System.Text.StringBuilder();
+                foreach (char letter in sutf8)
+                    letters.Append((char) ((letter - '一' + 2) % 26 + 'A'));
+                sutf8 = letters.ToString();
 
                 keyPhrases.Add(code + " " + sutf8);
                 // A chunk with nothing after its key phrase adds no phonetic, so "Phon." is shown
