@@ -71,12 +71,12 @@ namespace SolriLix
             else 
             {
                 IndexStream = new StreamReader(ind);
-                var sep = new byte[8];
+                var header = new byte[8];
                 // Reads the raw base stream so the header bytes come straight from the file.
-                IndexStream.BaseStream.Read(sep, 0, 8);
-                this.SizeHeader = Convert.ToInt32(Encoding.UTF8.GetString(sep, 2, 2), 16);
-                this.SizePosition = Convert.ToInt32(Encoding.UTF8.GetString(sep, 4, 2), 16);
-                this.SizeLength = Convert.ToInt32(Encoding.UTF8.GetString(sep, 6, 2), 16);
+                IndexStream.BaseStream.Read(header, 0, 8);
+                this.SizeHeader = Convert.ToInt32(Encoding.UTF8.GetString(header, 2, 2), 16);
+                this.SizePosition = Convert.ToInt32(Encoding.UTF8.GetString(header, 4, 2), 16);
+                this.SizeLength = Convert.ToInt32(Encoding.UTF8.GetString(header, 6, 2), 16);
 
                 var fi = new FileInfo(ind);
                 this.Count = ((int)fi.Length - this.SizeHeader) / (this.SizeLength + this.SizePosition);

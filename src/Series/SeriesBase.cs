@@ -279,24 +279,24 @@ namespace SolriLix.Series
                 {
                     // With a named dictionary, an unknown word stops here and nothing is shown;
                     // without one, the first dictionary that knows the word wins.
-                    var nav = App.ChineseDictionaries[dict].Dictionary;
-                    int[] idEntries = nav.GetIdEntriesMain(w);
+                    var cd = App.ChineseDictionaries[dict].Dictionary;
+                    int[] idEntries = cd.GetIdEntriesMain(w);
                     if (idEntries == null)
                     {
                         return;
                     }
                     firstEntry = new IndexEntry();
-                    nav.GetIndexEntry(idEntries[0], firstEntry);
+                    cd.GetIndexEntry(idEntries[0], firstEntry);
                 }
                 else
                 {
-                    foreach (var nav in App.ListDictionaries)
+                    foreach (var cd in App.ListDictionaries)
                     {
-                        int[] idEntries = nav.GetIdEntriesMain(w);
+                        int[] idEntries = cd.GetIdEntriesMain(w);
                         if (idEntries != null)
                         {
                             firstEntry = new IndexEntry();
-                            nav.GetIndexEntry(idEntries[0], firstEntry);
+                            cd.GetIndexEntry(idEntries[0], firstEntry);
                             break;
                         }
                     }
