@@ -691,10 +691,6 @@ namespace SolriLix.Series
         /// </summary>
         private new void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // This directory is computed but not used by the grid, which is built entirely from
-            // the static tables below.
-            string directory = App.GetDirData() + @"\shared";
-
             // Both the French and English grids are emitted into the page at once; the page script
             // setLang then shows one and hides the other, so switching language needs no rebuild.
             StringBuilder sb = new StringBuilder();
