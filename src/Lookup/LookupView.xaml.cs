@@ -357,7 +357,7 @@ namespace SolriLix.Lookup
 		/// Runs after each NavigateToString; section visibility lives in settings, not in the page,
 		/// so every section must be reapplied after a reload.
 		/// </summary>
-		void WebView_LoadCompleted(object sender, NavigationEventArgs e)
+		void WebBrowser_LoadCompleted(object sender, NavigationEventArgs e)
 		{
 			UpdateItem("cedict");
 			UpdateItem("cfdict");
@@ -929,21 +929,21 @@ namespace SolriLix.Lookup
 			// "9.5".
 			int tz = val.IndexOf('\t');
 			int num = int.Parse(val.Substring(0, tz));
-			int str = int.Parse(val.Substring(tz + 1));
+			int strokes = int.Parse(val.Substring(tz + 1));
 			string meaning = Settings.Default.Lang == "fr" ? Kangxi214.KangxiMeaningsFr[num - 1] : Kangxi214.KangxiMeaningsEn[num - 1];
 
 			string plural;
-			switch (str)
+			switch (strokes)
 			{
 			case 0: plural = string.Empty; break;
 			case 1: plural = " + 1 " + app.FindResource("s_stroke"); break;
-			default: plural = " + " + str + " " + app.FindResource("s_strokes"); break;
+			default: plural = " + " + strokes + " " + app.FindResource("s_strokes"); break;
 			}
 
 			sb.Append("<a href='app://show_series?type=kangxi_series&num=" + num + "'>");
 			sb.Append("<span title='" + Kangxi214.KangxiKeys[num - 1] + " Rad." + num + " \"" + meaning + "\"" + plural + "'>");
 			sb.Append("<span style='color:green; font-family:" + app.FontHanzi + "; font-size:1.5em;'>" + Kangxi214.KangxiKeys[num - 1] + "</span>");
-			sb.Append("<span style='color:gray;'> " + num + "." + str + "</span>");
+			sb.Append("<span style='color:gray;'> " + num + "." + strokes + "</span>");
 			sb.Append("</a>");
 			sb.Append("</span>");
 
