@@ -26,7 +26,7 @@ namespace SolriLix.Ratings
 
         /// <summary>
         /// Loads the saved scores; there are none on the first run. The format extends the
-        /// words documents that EntryBase.GetReportScores_1 reads.
+        /// words documents that EntryBase.GetReportScores reads.
         /// </summary>
         public static void Startup()
         {

@@ -118,7 +118,7 @@ namespace SolriLix.Report
         /// Same counting, but from a words document. Codes are compared as text, and duplicate "w"
         /// elements are counted each time.
         /// </summary>
-        public void GetReportScores_1(XDocument docWords, bool isTraditional)
+        public void GetReportScores(XDocument docWords, bool isTraditional)
         {
             m_nGreen = 0;
             m_nYellow = 0;
