@@ -20,10 +20,10 @@ namespace SolriLix.Tests
         /// <summary>
         /// The int array is not stored; only the Chinese text and the Ids string are kept.
         /// </summary>
-        public TestEntry(string Chinese, string Ids2, int[] Ids)
+        public TestEntry(string Chinese, string Ids, int[] idsList)
         {
             this.Chinese = Chinese;
-            this.Ids = Ids2;
+            this.Ids = Ids;
         }
 
         /// <summary>
