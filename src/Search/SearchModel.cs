@@ -419,14 +419,14 @@ namespace SolriLix.Search
                 // The table holds two bytes per UTF-16 code unit, high byte first. For 'A' (0x41)
                 // it reads bytes 130 and 131. The file must therefore cover every code unit that
                 // can appear in the text.
-                int j = 2 * (int)c;
+                int j = 2 * c;
                 byte hi = m_refChars[j];
                 byte lo = m_refChars[j + 1];
                 int ch = (hi << 8) + lo;
                 // A zero entry means the character has no reference form and is kept as it is.
                 if (ch == 0)
                 {
-                    ch = (int)c;
+                    ch = c;
                 }
                 sb.Append((char)ch);
             }

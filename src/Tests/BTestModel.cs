@@ -45,7 +45,7 @@ namespace SolriLix.Tests
             // Start offset for picking dummies, from the low 15 bits of the clock. For example,
             // ticks ending in 0x1234 with 100 raw entries give 4660 % 100 = 60. The Count must not
             // be zero.
-            m_posDummy = ((int)((uint)(DateTime.Now.Ticks & 0x7FFF))) % m_listRaw.Count;
+            m_posDummy = (int)(DateTime.Now.Ticks & 0x7FFF) % m_listRaw.Count;
 
             Random random = new Random();
 

@@ -232,7 +232,7 @@ namespace SolriLix.Tests
 		private void SortList()
 		{
 			// Initialize random sorting seed
-			Random rnd = new Random((int)DateTime.Now.Second);
+			Random rnd = new Random(DateTime.Now.Second);
 
 			foreach (TestEntry entry in m_listRaw)
 			{
@@ -242,7 +242,7 @@ namespace SolriLix.Tests
 				{
 					// Adds character codes plus random noise to Sort, which is then kept in 0–99.
 					// This gives a shuffle within each band without outweighing the band offsets.
-					entry.Sort += (int)str[i] + rnd.Next(0, 100);
+					entry.Sort += str[i] + rnd.Next(0, 100);
 				}
 				entry.Sort %= 100;
 			}
