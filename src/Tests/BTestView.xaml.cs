@@ -88,8 +88,6 @@ namespace SolriLix.Tests
                     break;
             }
 
-            string reference = Model.RefWord;
-
             ListChoices.Visibility = Visibility.Hidden;
             CorrectAnswer.Visibility = Visibility.Visible;
             Result.Visibility = Visibility.Hidden;

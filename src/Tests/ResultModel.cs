@@ -98,8 +98,7 @@ namespace SolriLix.Tests
         {
             ListAll.Clear();
             ListCurrent.Clear();
-            int score = NYellow = NGreen = 0;
-            NRed = score;
+            NRed = NYellow = NGreen = 0;
             int red = 0, yellow = 0, green = 0, total = 0;
 
             // NTotal counts test entries, while ListAll may hold several expanded entries per test
@@ -110,7 +109,7 @@ namespace SolriLix.Tests
                 Add(e);
                 // Score 3 counts as red and 1 as green; every other value, 0 included, counts as
                 // yellow.
-                switch (score = e.S)
+                switch (e.S)
                 {
                     case 3:
                         ++red;
