@@ -26,7 +26,7 @@ namespace SolriLix.Tests
         private string m_meaning5;
         public string Meaning5 { get { return m_meaning5; } set { m_meaning5 = value; OnPropertyChanged("Meaning5"); } }
 
-        public static new BTestModel Create()
+        public static BTestModel Create()
         {
             BTestModel model = new BTestModel();
             model.Init();
