@@ -26,7 +26,7 @@ namespace SolriLix.Tests
         private string m_meaning5;
         public string Meaning5 { get { return m_meaning5; } set { m_meaning5 = value; OnPropertyChanged("Meaning5"); } }
 
-        public static new BTestModel Create()
+        public static BTestModel Create()
         {
             BTestModel model = new BTestModel();
             model.Init();
@@ -45,7 +45,7 @@ namespace SolriLix.Tests
             // Start offset for picking dummies, from the low 15 bits of the clock. For example,
             // ticks ending in 0x1234 with 100 raw entries give 4660 % 100 = 60. The Count must not
             // be zero.
-            m_posDummy = ((int)((uint)(DateTime.Now.Ticks & 0x7FFF))) % m_listRaw.Count;
+            m_posDummy = (int)(DateTime.Now.Ticks & 0x7FFF) % m_listRaw.Count;
 
             Random random = new Random();
 
