@@ -352,7 +352,7 @@ namespace SolriLix
 
         private void InitKnownDictionaries()
         {
-            ReadFileHskOld();
+            ReadFileWieger();
 
             AddDictionary("cedict"  , new CEDICT  ());
             AddDictionary("cfdict"  , new CFDict  ());
@@ -537,7 +537,7 @@ namespace SolriLix
             await UpdateAsync();
         }
 
-        public void ReadFileHskOld()
+        public void ReadFileWieger()
         {
             var assembly = GetType().Assembly;
 
