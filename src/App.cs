@@ -541,7 +541,7 @@ namespace SolriLix
         {
             var assembly = GetType().Assembly;
 
-            m_iwn = IndexedReader.Create
+            WiegerReader = IndexedReader.Create
                 (
                     GetDirData() + "\\shared",
                     "n",
@@ -556,11 +556,11 @@ namespace SolriLix
                 // The loop runs 27,558 times.
                 int nh = h*12853%27779;
 
-                m_iwn.Read(nh);
+                WiegerReader.Read(nh);
             }
         }
 
-        public IndexedReader m_iwn;
+        public IndexedReader WiegerReader;
 
         private void ReadFileKangxi()
         {

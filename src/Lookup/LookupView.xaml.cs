@@ -755,7 +755,7 @@ namespace SolriLix.Lookup
 			var keyPhrases = new HashSet<string>();
 
 			var app = Application.Current as App;
-			if (!SeriesTools.ReadWieger(app.m_iwn, v, langWieger, keyPhrases, phonetics))
+			if (!SeriesTools.ReadWieger(app.WiegerReader, v, langWieger, keyPhrases, phonetics))
 				return null;
 
 			sb.Append("<div style='display:inline-block; width:1.5em; color:gray; padding-left:.5em; font-family:" + app.FontHanzi + "; font-size:1.5em;'>" + (showVariants ? v.ToString() : "") + "</div>");
@@ -827,7 +827,7 @@ namespace SolriLix.Lookup
 			if (c < '㐀' || c > '\u9fa5')
 				return false;
 			int inews = c * 12853 % 27779;
-			return !string.IsNullOrEmpty(App.m_iwn.Read(inews));
+			return !string.IsNullOrEmpty(App.WiegerReader.Read(inews));
 		}
 
 		void ToggleLangWieger()

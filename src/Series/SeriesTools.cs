@@ -71,7 +71,7 @@ namespace SolriLix.Series
         }
 
         /// <summary>
-        /// Reads the Wieger record of v (App.m_iwn) for one edition: its etymology key phrases
+        /// Reads the Wieger record of v (App.WiegerReader) for one edition: its etymology key phrases
         /// ("lesson letters") and its phonetic series numbers. False when v has no record.
         /// </summary>
         public static bool ReadWieger(IndexedReader iwn, char v, string langWieger, HashSet<string> keyPhrases, HashSet<int> phonetics)

@@ -79,7 +79,7 @@ namespace SolriLix.Series
             {
                 var keyPhrases = new HashSet<string>();
                 var phonetics = new HashSet<int>();
-                SeriesTools.ReadWieger(App.m_iwn, c, lang, keyPhrases, phonetics);
+                SeriesTools.ReadWieger(App.WiegerReader, c, lang, keyPhrases, phonetics);
 
                 sb.Append("<div class='" + lang + "'>");
                 if (keyPhrases.Count + phonetics.Count == 0)
