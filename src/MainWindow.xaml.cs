@@ -650,7 +650,7 @@ namespace SolriLix
         /// Did not work when registered as an handler with +=.
         /// Reassign view after switching content (Series, etc.) => distinct method.
         /// </summary>
-        private void ScrollViewer_PreviewMouseWheel9(object sender, MouseWheelEventArgs e)
+        private void ScrollViewer_PreviewMouseWheel(object sender, MouseWheelEventArgs e)
         {
             var scrollViewer = (ScrollViewer)sender;
             // A positive Delta scrolls up by the same amount. For example, one wheel notch of 120
