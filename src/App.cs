@@ -47,12 +47,12 @@ namespace SolriLix
 
             // Construction
 
-            public NotificationEntry(string Source, string Text, string Link, string Comments)
+            public NotificationEntry(string Title, string Text, string Url, string Comments)
 
             {
-                this.Title    = Source;
+                this.Title    = Title;
                 this.Text     = Text;
-                this.Url      = Link;
+                this.Url      = Url;
                 this.Comments = Comments;
             }
         } // NotificationEntry
