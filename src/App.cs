@@ -793,11 +793,6 @@ namespace SolriLix
 
         public string FormatVersion(Version version)
         {
-            var myVersionObj = Assembly
-                .GetExecutingAssembly()
-                .GetName()
-                .Version;
-            
             // A Version parsed from two parts has Build -1, so "2.6" prints as "2.06" and "2.6.3"
             // prints as "2.06.03".
             if (version.Build <= 0)
