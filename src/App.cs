@@ -47,12 +47,12 @@ namespace SolriLix
 
             // Construction
 
-            public NotificationEntry(string Source, string Text, string Link, string Comments)
+            public NotificationEntry(string Title, string Text, string Url, string Comments)
 
             {
-                this.Title    = Source;
+                this.Title    = Title;
                 this.Text     = Text;
-                this.Url      = Link;
+                this.Url      = Url;
                 this.Comments = Comments;
             }
         } // NotificationEntry
@@ -352,7 +352,7 @@ namespace SolriLix
 
         private void InitKnownDictionaries()
         {
-            ReadFileHskOld();
+            ReadFileWieger();
 
             AddDictionary("cedict"  , new CEDICT  ());
             AddDictionary("cfdict"  , new CFDict  ());
@@ -537,11 +537,11 @@ namespace SolriLix
             await UpdateAsync();
         }
 
-        public void ReadFileHskOld()
+        public void ReadFileWieger()
         {
             var assembly = GetType().Assembly;
 
-            m_iwn = IndexedReader.Create
+            WiegerReader = IndexedReader.Create
                 (
                     GetDirData() + "\\shared",
                     "n",
@@ -556,11 +556,11 @@ namespace SolriLix
                 // The loop runs 27,558 times.
                 int nh = h*12853%27779;
 
-                m_iwn.Read(nh);
+                WiegerReader.Read(nh);
             }
         }
 
-        public IndexedReader m_iwn;
+        public IndexedReader WiegerReader;
 
         private void ReadFileKangxi()
         {
@@ -793,11 +793,6 @@ namespace SolriLix
 
         public string FormatVersion(Version version)
         {
-            var myVersionObj = Assembly
-                .GetExecutingAssembly()
-                .GetName()
-                .Version;
-            
             // A Version parsed from two parts has Build -1, so "2.6" prints as "2.06" and "2.6.3"
             // prints as "2.06.03".
             if (version.Build <= 0)
