@@ -14,13 +14,11 @@ namespace SolriLix.Parse {
             if(pathAbsolute == null || pathAbsolute.Length == 0) {
                 return null;
             }
-            // The names are swapped: this Uri is built from pathBase and the next from
-            // pathAbsolute, so the result is relative to pathBase as documented.
-            Uri pathAbsoluteUri = new Uri(pathBase);
-            Uri pathBaseUri = new Uri(pathAbsolute);
+            Uri pathBaseUri = new Uri(pathBase);
+            Uri pathAbsoluteUri = new Uri(pathAbsolute);
             // MakeRelativeUri resolves against the base's directory. A base of C:\a\b.txt with a
             // target of C:\a\c\d.txt gives c/d.txt, with forward slashes.
-            Uri relativeUri = pathAbsoluteUri.MakeRelativeUri(pathBaseUri);
+            Uri relativeUri = pathBaseUri.MakeRelativeUri(pathAbsoluteUri);
             // Undoes percent-escaping so that spaces and non-ASCII names come back as written.
             string relativePath = Uri.UnescapeDataString(relativeUri.ToString());
             return relativePath;
