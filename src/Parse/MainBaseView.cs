@@ -206,8 +206,7 @@ namespace SolriLix.Parse
             // Copies any text after the last word, which the loop never reaches.
             if (rawText.Length > wordStart + wordLength)
                 stringBuilder.Append(rawText.Substring(wordStart + wordLength, rawText.Length - wordStart - wordLength));
-            string contents = stringBuilder.ToString();
-            File.WriteAllText(saveFileDialog.FileName, contents);
+            File.WriteAllText(saveFileDialog.FileName, stringBuilder.ToString());
         }
     }
 }

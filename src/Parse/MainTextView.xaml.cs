@@ -374,7 +374,6 @@ namespace SolriLix.Parse {
 					string[] infos = ParseModel.PosInfo[currentPosition].Split();
 					foreach (string tagAll in infos) {
 						if (tagAll.Length > 0) {
-							string[] tags = tagAll.Split(',');
 							// The caret goes to the first raw position that has a non-empty tag in
 							// PosInfo. Stepping forward one insertion position puts it inside that
 							// character's Hanzi.
@@ -629,7 +628,6 @@ namespace SolriLix.Parse {
 				m_timer.Start();
 			}
 
-			TextPointer ds = DocumentView.CaretPosition;
 			Hanzi hanzi = DocumentView.CaretPosition.Parent as Hanzi;
 			if (hanzi == null) {
 				return;

@@ -316,8 +316,7 @@ namespace SolriLix.Parse {
                     foreach(IChineseDictionary dict in App.ListDictionaries) {
                         cdx = dict;
                         m_rankActiveDictionary += 1;
-                        int maxLength = dict.GetMaxLength(cTraditional);
-                        m_len = maxLength;
+                        m_len = dict.GetMaxLength(cTraditional);
                         // Tries every length from the dictionary's maximum for this character down
                         // to 1, so all matching words that start here are recorded, not only the
                         // longest.
