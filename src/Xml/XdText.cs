@@ -177,7 +177,7 @@ namespace SolriLix.Xml
         /// </summary>
         public List<Item> GetTextItems()
         {
-            List<Item> text = new List<Item>();
+            List<Item> items = new List<Item>();
 
             foreach (XmlNode node in Xml.DocumentElement)
             {
@@ -207,19 +207,19 @@ namespace SolriLix.Xml
                                 isSilence = node.Attributes["silence"].Value == "1";
                             }
                             var item = new Item(n, t, isEnd, isSilence);
-                            text.Add(item);
+                            items.Add(item);
                         }
                         break;
                     case XmlNodeType.Text:
                         Item itemText = new Item(GetStandardText(node.InnerText));
-                        text.Add(itemText);
+                        items.Add(itemText);
                         break;
                     default:
                         break;
                 }
             }
 
-            return text;
+            return items;
         }
 
         /// <summary>
