@@ -322,11 +322,11 @@ namespace SolriLix.Parse {
                         // longest.
                         while(m_len >= 1) {
                             if(m_pos + m_len <= iLength) {
-                                int c1 = m_rawText[m_pos + m_len - 1];
+                                int cLast = m_rawText[m_pos + m_len - 1];
                                 // A candidate that would end on a high surrogate is shortened by
                                 // one so that no surrogate pair is split. At length 1 that leaves
                                 // nothing to try.
-                                if(0xd800 <= c1 && c1 <= 0xdbff) {
+                                if(0xd800 <= cLast && cLast <= 0xdbff) {
                                     m_len--;
                                     if(m_len == 0) break;
                                 }
@@ -365,17 +365,17 @@ namespace SolriLix.Parse {
         private void CheckWord (IChineseDictionary cdx, string wRaw) {
             string w = VarTools.GetSearchReference(wRaw);
             #region Check Dictionary/wRaw if already inserted
-            string cm = m_rankActiveDictionary.ToString() + ":" + wRaw;
+            string wordKey = m_rankActiveDictionary.ToString() + ":" + wRaw;
             // When a word is seen again in the same dictionary, only its positions are recorded;
             // it is not looked up again.
-            if(m_hWordsPerDictionary.Contains(cm)) {
+            if(m_hWordsPerDictionary.Contains(wordKey)) {
                 // Le caractère appartient à un mot déjà reconnu : on génère PosInfo.
-                if(m_w2e.ContainsKey(cm)) {
-                    AddInfo(cm);
+                if(m_w2e.ContainsKey(wordKey)) {
+                    AddInfo(wordKey);
                 }
                 return;
             }
-            m_hWordsPerDictionary.Add(cm);
+            m_hWordsPerDictionary.Add(wordKey);
             #endregion
             int[] wIds = cdx.GetIdEntriesAll(w, true);
             // A null result means no entry. The word is still marked as seen, so it is not
