@@ -398,7 +398,7 @@ namespace SolriLix.Parse {
         }
 
         private void AddEntries (IChineseDictionary cdx, string wRaw, int[] ids) {
-            string w = m_rankActiveDictionary.ToString() + ":" + wRaw;
+            string wordKey = m_rankActiveDictionary.ToString() + ":" + wRaw;
             foreach(int id in ids) {
                 string sCDId = m_rankActiveDictionary.ToString() + ":" + id.ToString();
                 // An entry already listed through another word form gets only a new position and
@@ -407,11 +407,11 @@ namespace SolriLix.Parse {
                     // Le caractère appartient à un mot déjà reconnu
                     int iAll = m_cd2e[sCDId];
                     AddInfo(iAll);
-                    if(m_w2e.ContainsKey(w)) {
-                        m_w2e[w] += " " + iAll.ToString();
+                    if(m_w2e.ContainsKey(wordKey)) {
+                        m_w2e[wordKey] += " " + iAll.ToString();
                     }
                     else {
-                        m_w2e[w] = iAll.ToString();
+                        m_w2e[wordKey] = iAll.ToString();
                     }
                 }
                 else {
@@ -430,12 +430,12 @@ namespace SolriLix.Parse {
                     // Enregistrer le numéro résultat dans le dictionnaire m_cd2e à l'entrée Dictionnaire/Id
                     m_cd2e[sCDId] = iAll;
 
-                    // Stocker le mot w (rang:mot) dans le dictionnaire m_w2e avec IndexAll comme data.
-                    if(m_w2e.ContainsKey(w)) {
-                        m_w2e[w] += " " + iAll.ToString();
+                    // Stocker le mot wordKey (rang:mot) dans le dictionnaire m_w2e avec IndexAll comme data.
+                    if(m_w2e.ContainsKey(wordKey)) {
+                        m_w2e[wordKey] += " " + iAll.ToString();
                     }
                     else {
-                        m_w2e[w] = iAll.ToString();
+                        m_w2e[wordKey] = iAll.ToString();
                     }
                     // Le caractère appartient à un mot déjà reconnu
                     AddInfo(iAll);
@@ -461,9 +461,9 @@ namespace SolriLix.Parse {
             }
         }
 
-        private void AddInfo (string w) {
+        private void AddInfo (string wordKey) {
             //Ajouter les entrées pour PosInfo
-            foreach(string iAll in m_w2e[w].Split()) {
+            foreach(string iAll in m_w2e[wordKey].Split()) {
                 if(iAll.Length == 0) continue;
                 // Each record is "listIndex,start,length", for example "4,12,2". It is added to
                 // every covered position, and records are separated by spaces.
