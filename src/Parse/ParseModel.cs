@@ -316,18 +316,17 @@ namespace SolriLix.Parse {
                     foreach(IChineseDictionary dict in App.ListDictionaries) {
                         cdx = dict;
                         m_rankActiveDictionary += 1;
-                        int maxLength = dict.GetMaxLength(cTraditional);
-                        m_len = maxLength;
+                        m_len = dict.GetMaxLength(cTraditional);
                         // Tries every length from the dictionary's maximum for this character down
                         // to 1, so all matching words that start here are recorded, not only the
                         // longest.
                         while(m_len >= 1) {
                             if(m_pos + m_len <= iLength) {
-                                int c1 = m_rawText[m_pos + m_len - 1];
+                                int cLast = m_rawText[m_pos + m_len - 1];
                                 // A candidate that would end on a high surrogate is shortened by
                                 // one so that no surrogate pair is split. At length 1 that leaves
                                 // nothing to try.
-                                if(0xd800 <= c1 && c1 <= 0xdbff) {
+                                if(0xd800 <= cLast && cLast <= 0xdbff) {
                                     m_len--;
                                     if(m_len == 0) break;
                                 }
@@ -366,17 +365,17 @@ namespace SolriLix.Parse {
         private void CheckWord (IChineseDictionary cdx, string wRaw) {
             string w = VarTools.GetSearchReference(wRaw);
             #region Check Dictionary/wRaw if already inserted
-            string cm = m_rankActiveDictionary.ToString() + ":" + wRaw;
+            string wordKey = m_rankActiveDictionary.ToString() + ":" + wRaw;
             // When a word is seen again in the same dictionary, only its positions are recorded;
             // it is not looked up again.
-            if(m_hWordsPerDictionary.Contains(cm)) {
+            if(m_hWordsPerDictionary.Contains(wordKey)) {
                 // Le caractère appartient à un mot déjà reconnu : on génère PosInfo.
-                if(m_w2e.ContainsKey(cm)) {
-                    AddInfo(cm);
+                if(m_w2e.ContainsKey(wordKey)) {
+                    AddInfo(wordKey);
                 }
                 return;
             }
-            m_hWordsPerDictionary.Add(cm);
+            m_hWordsPerDictionary.Add(wordKey);
             #endregion
             int[] wIds = cdx.GetIdEntriesAll(w, true);
             // A null result means no entry. The word is still marked as seen, so it is not
@@ -399,7 +398,7 @@ namespace SolriLix.Parse {
         }
 
         private void AddEntries (IChineseDictionary cdx, string wRaw, int[] ids) {
-            string w = m_rankActiveDictionary.ToString() + ":" + wRaw;
+            string wordKey = m_rankActiveDictionary.ToString() + ":" + wRaw;
             foreach(int id in ids) {
                 string sCDId = m_rankActiveDictionary.ToString() + ":" + id.ToString();
                 // An entry already listed through another word form gets only a new position and
@@ -408,11 +407,11 @@ namespace SolriLix.Parse {
                     // Le caractère appartient à un mot déjà reconnu
                     int iAll = m_cd2e[sCDId];
                     AddInfo(iAll);
-                    if(m_w2e.ContainsKey(w)) {
-                        m_w2e[w] += " " + iAll.ToString();
+                    if(m_w2e.ContainsKey(wordKey)) {
+                        m_w2e[wordKey] += " " + iAll.ToString();
                     }
                     else {
-                        m_w2e[w] = iAll.ToString();
+                        m_w2e[wordKey] = iAll.ToString();
                     }
                 }
                 else {
@@ -431,12 +430,12 @@ namespace SolriLix.Parse {
                     // Enregistrer le numéro résultat dans le dictionnaire m_cd2e à l'entrée Dictionnaire/Id
                     m_cd2e[sCDId] = iAll;
 
-                    // Stocker le mot w (rang:mot) dans le dictionnaire m_w2e avec IndexAll comme data.
-                    if(m_w2e.ContainsKey(w)) {
-                        m_w2e[w] += " " + iAll.ToString();
+                    // Stocker le mot wordKey (rang:mot) dans le dictionnaire m_w2e avec IndexAll comme data.
+                    if(m_w2e.ContainsKey(wordKey)) {
+                        m_w2e[wordKey] += " " + iAll.ToString();
                     }
                     else {
-                        m_w2e[w] = iAll.ToString();
+                        m_w2e[wordKey] = iAll.ToString();
                     }
                     // Le caractère appartient à un mot déjà reconnu
                     AddInfo(iAll);
@@ -462,9 +461,9 @@ namespace SolriLix.Parse {
             }
         }
 
-        private void AddInfo (string w) {
+        private void AddInfo (string wordKey) {
             //Ajouter les entrées pour PosInfo
-            foreach(string iAll in m_w2e[w].Split()) {
+            foreach(string iAll in m_w2e[wordKey].Split()) {
                 if(iAll.Length == 0) continue;
                 // Each record is "listIndex,start,length", for example "4,12,2". It is added to
                 // every covered position, and records are separated by spaces.
