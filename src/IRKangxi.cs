@@ -50,10 +50,10 @@ namespace SolriLix
                 this.SizePosition = Convert.ToInt32(Encoding.UTF8.GetString(bytes, 4, 2), 16);
                 this.SizeLength = Convert.ToInt32(Encoding.UTF8.GetString(bytes, 6, 2), 16);
 
-                var fi0 = new FileInfo(ind);
+                var fi = new FileInfo(ind);
                 // Whole entries after the header; any trailing partial entry is dropped by the
                 // integer division.
-                this.Count = ((int)fi0.Length - this.SizeHeader) / (this.SizeLength + this.SizePosition);
+                this.Count = ((int)fi.Length - this.SizeHeader) / (this.SizeLength + this.SizePosition);
                 this.m_posItem = new int[Count];
                 this.m_lenItem = new int[Count];
                 int jump = this.SizePosition + this.SizeLength;

@@ -50,11 +50,11 @@ namespace SolriLix
                 this.SizePosition = Convert.ToInt32(Encoding.UTF8.GetString(bytes, 4, 2), 16);
                 this.SizeLength = Convert.ToInt32(Encoding.UTF8.GetString(bytes, 6, 2), 16);
 
-                var fi0 = new FileInfo(ind);
+                var fi = new FileInfo(ind);
                 // Each entry is a position field followed by a length field, so Count is the
                 // number of whole entries after the header; e.g. header 8, widths 8 and 4, a
                 // 128-byte file gives 10.
-                this.Count = ((int)fi0.Length - this.SizeHeader) / (this.SizeLength + this.SizePosition);
+                this.Count = ((int)fi.Length - this.SizeHeader) / (this.SizeLength + this.SizePosition);
                 m_posItem = new int[Count];
                 m_lenItem = new int[Count];
                 int jump = this.SizePosition + this.SizeLength;
