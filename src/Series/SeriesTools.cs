@@ -74,7 +74,7 @@ namespace SolriLix.Series
         /// Reads the Wieger record of v (App.WiegerReader) for one edition: its etymology key phrases
         /// ("lesson letters") and its phonetic series numbers. False when v has no record.
         /// </summary>
-        public static bool ReadWieger(IndexedReader iwn, char v, string langWieger, HashSet<string> keyPhrases, HashSet<int> phonetics)
+        public static bool ReadWieger(IndexedReader reader, char v, string langWieger, HashSet<string> keyPhrases, HashSet<int> phonetics)
         {
             // Only characters from U+3400 through U+9FA5 have records.
             if (v < '㐀' || v > '\u9fa5')
@@ -82,19 +82,19 @@ namespace SolriLix.Series
             // The index comes from the same formula IsWiegerInfo uses, so a character that passed
             // IsWiegerInfo reads the same record here; change both together.
             int idRecord = v * 12853 % 27779;
-            string record = iwn.Read(idRecord);
+            string record = reader.Read(idRecord);
             if (string.IsNullOrEmpty(record))
                 return false;
 
-            int numVar = 0;
+            int pos = 0;
             // The record is a run of chunks, each preceded by one character holding its length, so
-            // numVar always lands on the next length character; a wrong length throws in
+            // pos always lands on the next length character; a wrong length throws in
             // Substring.
-            while (numVar < record.Length)
+            while (pos < record.Length)
             {
-                int len = (record[numVar++] - '一') % 128;
-                string chunk = record.Substring(numVar, len);
-                numVar += len;
+                int len = (record[pos++] - '一') % 128;
+                string chunk = record.Substring(pos, len);
+                pos += len;
 
                 int c = (chunk[0] - '一') % 1024;
                 c = (180 - c);
@@ -114,23 +114,23 @@ namespace SolriLix.Series
                 }
 
                 int code = (chunk[0] - '一') % 1024;
-                int ipost = code / 256;
+                int letterCount = code / 256;
                 code = (180 - code % 256);
 
-                // ipost characters after the code form the key phrase; any character left after
+                // letterCount characters after the code form the key phrase; any character left after
                 // them carries a phonetic number.
-                string sutf8 = chunk.Substring(1, ipost);
+                string lessonLetters = chunk.Substring(1, letterCount);
                 var letters = new System.Text.StringBuilder();
-                foreach (char letter in sutf8)
+                foreach (char letter in lessonLetters)
                     letters.Append((char) ((letter - '一' + 2) % 26 + 'A'));
-                sutf8 = letters.ToString();
+                lessonLetters = letters.ToString();
 
-                keyPhrases.Add(code + " " + sutf8);
+                keyPhrases.Add(code + " " + lessonLetters);
                 // A chunk with nothing after its key phrase adds no phonetic, so "Phon." is shown
                 // only if some chunk had one.
-                if (chunk.Length > ipost + 1)
+                if (chunk.Length > letterCount + 1)
                 {
-                    int num = (chunk[ipost + 1] - '一') % 1024;
+                    int num = (chunk[letterCount + 1] - '一') % 1024;
                     num = (num + 633) % 858 + 1;
                     phonetics.Add(num);
                 }
