@@ -142,7 +142,7 @@ namespace SolriLix.Series
         //////////////////////////////
         /// Section: Events
         //////////////////////////////
-        private void ZoomLookupMinus_Click(object sender, RoutedEventArgs e)
+        private void ZoomSeriesMinus_Click(object sender, RoutedEventArgs e)
         {
             // The step equals the slider tick of 2 and is kept within 10..60. For example, 11 - 2
             // = 9 is raised to 10. The slider follows through its two-way binding to the same
@@ -152,7 +152,7 @@ namespace SolriLix.Series
                 newValue = SliderSeries.Minimum;
             Properties.Settings.Default.SizeSeries = newValue;
         }
-        private void ZoomLookupPlus_Click(object sender, RoutedEventArgs e)
+        private void ZoomSeriesPlus_Click(object sender, RoutedEventArgs e)
         {
             // For example, 59 + 2 = 61 is lowered to 60.
             double newValue = Properties.Settings.Default.SizeSeries + SliderSeries.TickFrequency;
