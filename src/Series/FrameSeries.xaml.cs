@@ -85,13 +85,13 @@ namespace SolriLix.Series
 
             // The query has the form "key=value&key=value". A later duplicate key overwrites an
             // earlier one, so "type=phon858&type=kangxi214" selects Kangxi 214.
-            Dictionary<string, string> d = SeriesTools.GetValues(m_query);
+            Dictionary<string, string> values = SeriesTools.GetValues(m_query);
 
             // Without a "type" key, or with an unknown one, the current selection and list stay as
             // they are, but the header and language buttons still refresh.
-            if (d.ContainsKey("type"))
+            if (values.ContainsKey("type"))
             {
-                switch (d["type"])
+                switch (values["type"])
                 {
                     case "phon858":
                         // The list receives the whole query string, not only its type, and keeps
