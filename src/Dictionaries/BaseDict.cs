@@ -491,15 +491,15 @@ namespace SolriLix.Dictionaries
 
       // Only the Drive bits are compared. Only a ParseAndLookup request opens anything, the
       // files are opened once from None, and m_speed only ever rises.
-      Speeds sNv = speed & Speeds.Drive;
-      Speeds sAc = m_speed & Speeds.Drive;
+      Speeds requested = speed & Speeds.Drive;
+      Speeds current = m_speed & Speeds.Drive;
 
-      if (sNv == Speeds.ParseAndLookup)
+      if (requested == Speeds.ParseAndLookup)
       {
         //
         // Demande de niveau ParseAndLookup
         //
-        switch (sAc)
+        switch (current)
         {
           case Speeds.None:		// ouvrir s'il n'y avait rien d'initialisé
             // File variants are chosen by the mode given when they are opened. A later
@@ -518,7 +518,7 @@ namespace SolriLix.Dictionaries
         //
         // Demande de niveau lookup définitif
         //
-        switch (sAc)
+        switch (current)
         {
           case Speeds.None:
             m_irMeaningT = IndexedReader.Create(m_dirData, "meaning_t", false);
@@ -533,8 +533,8 @@ namespace SolriLix.Dictionaries
           case Speeds.ParseAndLookup:				// Plus rapide que ça
             break;
         }
-        if (sNv > sAc)
-          m_speed = sNv;
+        if (requested > current)
+          m_speed = requested;
       }
 
     }
