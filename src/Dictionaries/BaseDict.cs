@@ -634,8 +634,8 @@ namespace SolriLix.Dictionaries
 
         // Aller chercher le mot qui sert de référence
 
-        int idBefore;
-        int idAfter;
+        int iBegin;
+        int iEnd;
         string sSimplified;
         string sTraditional;
 
@@ -643,15 +643,15 @@ namespace SolriLix.Dictionaries
         {
           // Recherche en chinois exclusivemnt
           //
-          idBefore = 0;
-          idAfter = rlIndex.IndexOf('\t');
+          iBegin = 0;
+          iEnd = rlIndex.IndexOf('\t');
           // Columns 0 and 1 are simplified and traditional. A line without two tabs
           // makes Substring throw.
-          sSimplified = rlIndex.Substring(idBefore, idAfter - idBefore);
+          sSimplified = rlIndex.Substring(iBegin, iEnd - iBegin);
 
-          idBefore = idAfter + 1;
-          idAfter = rlIndex.IndexOf('\t', idBefore);
-          sTraditional = rlIndex.Substring(idBefore, idAfter - idBefore);
+          iBegin = iEnd + 1;
+          iEnd = rlIndex.IndexOf('\t', iBegin);
+          sTraditional = rlIndex.Substring(iBegin, iEnd - iBegin);
 
 
           // En traditionel, on peut lancer la recherche dès le départ.
