@@ -400,7 +400,7 @@ namespace SolriLix.Dictionaries
     /// </summary>
     private int GetHashExclusion(string w)
     {
-      int hashFind = w[0];
+      int hash = w[0];
       int nBitStart = 11;
       int nBitRot = nBitStart;
       int i = w.Length - 1;
@@ -410,12 +410,12 @@ namespace SolriLix.Dictionaries
         int c = w[pos];
         c = ((c << (nBitRot % m_nBits)) & m_uMask) 
               | (c >> (m_nBits - (nBitRot % m_nBits)));
-        hashFind = (hashFind + c) % m_uMask;
+        hash = (hash + c) % m_uMask;
         nBitRot = (nBitRot + nBitStart) % m_nBits;
         i -= 1;
         pos += 1;
       }
-      return hashFind;
+      return hash;
     }
 
     /// <summary>
