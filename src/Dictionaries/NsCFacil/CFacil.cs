@@ -291,20 +291,20 @@ namespace SolriLix.Dictionaries.NsCFacil
         {
 
             // id is 1-based. w is used only to find the stroke picture.
-            string sl = m_irMeaningT.Read(id - 1);
+            string xml = m_irMeaningT.Read(id - 1);
 
-            sl = EnhanceXml(sl, w);
+            xml = EnhanceXml(xml, w);
 
-            return GetHtml(sl);
+            return GetHtml(xml);
         }
         public string GetSimplifiedWord(int id, string w)
         {
 
-            string sl = m_irMeaningS.Read(id - 1);
+            string xml = m_irMeaningS.Read(id - 1);
 
-            sl = EnhanceXml(sl, w);
+            xml = EnhanceXml(xml, w);
 
-            return GetHtml(sl);
+            return GetHtml(xml);
         }
 
         private string EnhanceXml(string xml, string w) //ajoute le fichier strokes
