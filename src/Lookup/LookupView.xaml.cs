@@ -927,9 +927,9 @@ namespace SolriLix.Lookup
 			// Each value is "radical<TAB>strokes"; the radical number is 1-based into the
 			// 214-entry tables, e.g. "9\t5" gives radical 9 with 5 further strokes, shown as
 			// "9.5".
-			int tz = val.IndexOf('\t');
-			int num = int.Parse(val.Substring(0, tz));
-			int strokes = int.Parse(val.Substring(tz + 1));
+			int iTab = val.IndexOf('\t');
+			int num = int.Parse(val.Substring(0, iTab));
+			int strokes = int.Parse(val.Substring(iTab + 1));
 			string meaning = Settings.Default.Lang == "fr" ? Kangxi214.KangxiMeaningsFr[num - 1] : Kangxi214.KangxiMeaningsEn[num - 1];
 
 			string plural;
