@@ -312,7 +312,7 @@ namespace SolriLix.Lookup
 				// Words from all dictionaries are merged, and a word already listed from an
 				// earlier dictionary is not repeated; its link names the first dictionary that had
 				// it.
-				var anagrams = extra.Descendants("a").Select(result => result);
+				var anagrams = extra.Descendants("a");
 				foreach (var anagram in anagrams)
 				{
 					// Split with no arguments breaks on any whitespace, so two spaces give an
@@ -1022,7 +1022,7 @@ namespace SolriLix.Lookup
 					continue;
 				var extra = m_extras[dictName];
 
-				var idStrs = extra.Descendants("i").Select(result => result);
+				var idStrs = extra.Descendants("i");
 				foreach (var idStr in idStrs)
 				{
 					string[] words_str = idStr.Value.Split();
