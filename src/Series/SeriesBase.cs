@@ -165,13 +165,12 @@ namespace SolriLix.Series
         /// <returns>La chaîne de caractères au format HTML.</returns>
         private string GetItemHeader(int rank, string title, bool isExpanded)
         {
-            string sItem = "<a class='header' href='app://toggle?" + rank.ToString() + "'>" +
+            return "<a class='header' href='app://toggle?" + rank.ToString() + "'>" +
                     "<div style='display:inline-block; width:2em; text-align:center;'>" +
                         "<div id='" + rank.ToString() + "_symbol_off' class='symbol off' style='display:" + (isExpanded ? "none" : "inline-block") + ";'><img class='symbol off' src='images/expand.png'/></div>" +
                         "<div id='" + rank.ToString() + "_symbol_on' class='symbol on' style='display:" + (isExpanded ? "inline-block" : "none") + ";'><img class='symbol on' src='images/unexpand.png'/></div>" +
                     "</div>" + title +
                     "</a>";
-            return sItem;
         }
 
         /// <summary>
