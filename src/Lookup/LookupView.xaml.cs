@@ -713,19 +713,19 @@ namespace SolriLix.Lookup
 			// isVariant makes GetVariantWieger show which variant an entry belongs to.
 			for (int i = 0; i < w.Length; ++i)
 			{
-				char c_trad = w[i];
+				char character = w[i];
 				var chars = new HashSet<char>();
-				if (IsWiegerInfo(c_trad))
-					chars.Add(c_trad);
+				if (IsWiegerInfo(character))
+					chars.Add(character);
 
 				bool isVariant = false;
-				if (App.TraditionalCharacters.ContainsKey(c_trad))
+				if (App.TraditionalCharacters.ContainsKey(character))
 				{
-					string wvar = App.TraditionalCharacters[c_trad];
+					string wvar = App.TraditionalCharacters[character];
 					for (int j = 0; j < wvar.Length; ++j)
 					{
 						char c = wvar[j];
-						if (c != c_trad && IsWiegerInfo(c))
+						if (c != character && IsWiegerInfo(c))
 						{
 							isVariant = true;
 							chars.Add(c);
@@ -739,7 +739,7 @@ namespace SolriLix.Lookup
 				{
 					sb.Append("<div>");
 					string href = "app://show_series?type=wieger_series&c=" + c;
-					sb.Append("<span style='font-family:" + App.FontHanzi + "; font-size:1.5em;'><a href='" + href + "' style='color:darkblue;'>" + c_trad + "</a></span>");
+					sb.Append("<span style='font-family:" + App.FontHanzi + "; font-size:1.5em;'><a href='" + href + "' style='color:darkblue;'>" + character + "</a></span>");
 					sb.Append(GetVariantWieger(c, isVariant, langWieger));
 					sb.Append("</div>");
 				}
