@@ -1022,10 +1022,10 @@ namespace SolriLix.Lookup
 					continue;
 				var extra = m_extras[dictName];
 
-				var idStrs = extra.Descendants("i");
-				foreach (var idStr in idStrs)
+				var wordLists = extra.Descendants("i");
+				foreach (var wordList in wordLists)
 				{
-					string[] words_str = idStr.Value.Split();
+					string[] words_str = wordList.Value.Split();
 					foreach (string word in words_str)
 					{
 						if (!words.Contains(word))
