@@ -400,7 +400,7 @@ namespace SolriLix.Dictionaries
     /// </summary>
     private int GetHashExclusion(string w)
     {
-      int hashFind = w[0];
+      int hash = w[0];
       int nBitStart = 11;
       int nBitRot = nBitStart;
       int i = w.Length - 1;
@@ -410,12 +410,12 @@ namespace SolriLix.Dictionaries
         int c = w[pos];
         c = ((c << (nBitRot % m_nBits)) & m_uMask) 
               | (c >> (m_nBits - (nBitRot % m_nBits)));
-        hashFind = (hashFind + c) % m_uMask;
+        hash = (hash + c) % m_uMask;
         nBitRot = (nBitRot + nBitStart) % m_nBits;
         i -= 1;
         pos += 1;
       }
-      return hashFind;
+      return hash;
     }
 
     /// <summary>
@@ -491,15 +491,15 @@ namespace SolriLix.Dictionaries
 
       // Only the Drive bits are compared. Only a ParseAndLookup request opens anything, the
       // files are opened once from None, and m_speed only ever rises.
-      Speeds sNv = speed & Speeds.Drive;
-      Speeds sAc = m_speed & Speeds.Drive;
+      Speeds requested = speed & Speeds.Drive;
+      Speeds current = m_speed & Speeds.Drive;
 
-      if (sNv == Speeds.ParseAndLookup)
+      if (requested == Speeds.ParseAndLookup)
       {
         //
         // Demande de niveau ParseAndLookup
         //
-        switch (sAc)
+        switch (current)
         {
           case Speeds.None:		// ouvrir s'il n'y avait rien d'initialisé
             // File variants are chosen by the mode given when they are opened. A later
@@ -518,7 +518,7 @@ namespace SolriLix.Dictionaries
         //
         // Demande de niveau lookup définitif
         //
-        switch (sAc)
+        switch (current)
         {
           case Speeds.None:
             m_irMeaningT = IndexedReader.Create(m_dirData, "meaning_t", false);
@@ -533,8 +533,8 @@ namespace SolriLix.Dictionaries
           case Speeds.ParseAndLookup:				// Plus rapide que ça
             break;
         }
-        if (sNv > sAc)
-          m_speed = sNv;
+        if (requested > current)
+          m_speed = requested;
       }
 
     }
@@ -634,8 +634,8 @@ namespace SolriLix.Dictionaries
 
         // Aller chercher le mot qui sert de référence
 
-        int idBefore;
-        int idAfter;
+        int iBegin;
+        int iEnd;
         string sSimplified;
         string sTraditional;
 
@@ -643,15 +643,15 @@ namespace SolriLix.Dictionaries
         {
           // Recherche en chinois exclusivemnt
           //
-          idBefore = 0;
-          idAfter = rlIndex.IndexOf('\t');
+          iBegin = 0;
+          iEnd = rlIndex.IndexOf('\t');
           // Columns 0 and 1 are simplified and traditional. A line without two tabs
           // makes Substring throw.
-          sSimplified = rlIndex.Substring(idBefore, idAfter - idBefore);
+          sSimplified = rlIndex.Substring(iBegin, iEnd - iBegin);
 
-          idBefore = idAfter + 1;
-          idAfter = rlIndex.IndexOf('\t', idBefore);
-          sTraditional = rlIndex.Substring(idBefore, idAfter - idBefore);
+          iBegin = iEnd + 1;
+          iEnd = rlIndex.IndexOf('\t', iBegin);
+          sTraditional = rlIndex.Substring(iBegin, iEnd - iBegin);
 
 
           // En traditionel, on peut lancer la recherche dès le départ.

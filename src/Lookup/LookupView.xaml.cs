@@ -312,7 +312,7 @@ namespace SolriLix.Lookup
 				// Words from all dictionaries are merged, and a word already listed from an
 				// earlier dictionary is not repeated; its link names the first dictionary that had
 				// it.
-				var anagrams = extra.Descendants("a").Select(result => result);
+				var anagrams = extra.Descendants("a");
 				foreach (var anagram in anagrams)
 				{
 					// Split with no arguments breaks on any whitespace, so two spaces give an
@@ -713,19 +713,19 @@ namespace SolriLix.Lookup
 			// isVariant makes GetVariantWieger show which variant an entry belongs to.
 			for (int i = 0; i < w.Length; ++i)
 			{
-				char c_trad = w[i];
+				char character = w[i];
 				var chars = new HashSet<char>();
-				if (IsWiegerInfo(c_trad))
-					chars.Add(c_trad);
+				if (IsWiegerInfo(character))
+					chars.Add(character);
 
 				bool isVariant = false;
-				if (App.TraditionalCharacters.ContainsKey(c_trad))
+				if (App.TraditionalCharacters.ContainsKey(character))
 				{
-					string wvar = App.TraditionalCharacters[c_trad];
+					string wvar = App.TraditionalCharacters[character];
 					for (int j = 0; j < wvar.Length; ++j)
 					{
 						char c = wvar[j];
-						if (c != c_trad && IsWiegerInfo(c))
+						if (c != character && IsWiegerInfo(c))
 						{
 							isVariant = true;
 							chars.Add(c);
@@ -739,7 +739,7 @@ namespace SolriLix.Lookup
 				{
 					sb.Append("<div>");
 					string href = "app://show_series?type=wieger_series&c=" + c;
-					sb.Append("<span style='font-family:" + App.FontHanzi + "; font-size:1.5em;'><a href='" + href + "' style='color:darkblue;'>" + c_trad + "</a></span>");
+					sb.Append("<span style='font-family:" + App.FontHanzi + "; font-size:1.5em;'><a href='" + href + "' style='color:darkblue;'>" + character + "</a></span>");
 					sb.Append(GetVariantWieger(c, isVariant, langWieger));
 					sb.Append("</div>");
 				}
@@ -927,9 +927,9 @@ namespace SolriLix.Lookup
 			// Each value is "radical<TAB>strokes"; the radical number is 1-based into the
 			// 214-entry tables, e.g. "9\t5" gives radical 9 with 5 further strokes, shown as
 			// "9.5".
-			int tz = val.IndexOf('\t');
-			int num = int.Parse(val.Substring(0, tz));
-			int strokes = int.Parse(val.Substring(tz + 1));
+			int iTab = val.IndexOf('\t');
+			int num = int.Parse(val.Substring(0, iTab));
+			int strokes = int.Parse(val.Substring(iTab + 1));
 			string meaning = Settings.Default.Lang == "fr" ? Kangxi214.KangxiMeaningsFr[num - 1] : Kangxi214.KangxiMeaningsEn[num - 1];
 
 			string plural;
@@ -1022,10 +1022,10 @@ namespace SolriLix.Lookup
 					continue;
 				var extra = m_extras[dictName];
 
-				var idStrs = extra.Descendants("i").Select(result => result);
-				foreach (var idStr in idStrs)
+				var wordLists = extra.Descendants("i");
+				foreach (var wordList in wordLists)
 				{
-					string[] words_str = idStr.Value.Split();
+					string[] words_str = wordList.Value.Split();
 					foreach (string word in words_str)
 					{
 						if (!words.Contains(word))

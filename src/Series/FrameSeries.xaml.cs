@@ -85,13 +85,13 @@ namespace SolriLix.Series
 
             // The query has the form "key=value&key=value". A later duplicate key overwrites an
             // earlier one, so "type=phon858&type=kangxi214" selects Kangxi 214.
-            Dictionary<string, string> d = SeriesTools.GetValues(m_query);
+            Dictionary<string, string> values = SeriesTools.GetValues(m_query);
 
             // Without a "type" key, or with an unknown one, the current selection and list stay as
             // they are, but the header and language buttons still refresh.
-            if (d.ContainsKey("type"))
+            if (values.ContainsKey("type"))
             {
-                switch (d["type"])
+                switch (values["type"])
                 {
                     case "phon858":
                         // The list receives the whole query string, not only its type, and keeps
@@ -142,7 +142,7 @@ namespace SolriLix.Series
         //////////////////////////////
         /// Section: Events
         //////////////////////////////
-        private void ZoomLookupMinus_Click(object sender, RoutedEventArgs e)
+        private void ZoomSeriesMinus_Click(object sender, RoutedEventArgs e)
         {
             // The step equals the slider tick of 2 and is kept within 10..60. For example, 11 - 2
             // = 9 is raised to 10. The slider follows through its two-way binding to the same
@@ -152,7 +152,7 @@ namespace SolriLix.Series
                 newValue = SliderSeries.Minimum;
             Properties.Settings.Default.SizeSeries = newValue;
         }
-        private void ZoomLookupPlus_Click(object sender, RoutedEventArgs e)
+        private void ZoomSeriesPlus_Click(object sender, RoutedEventArgs e)
         {
             // For example, 59 + 2 = 61 is lowered to 60.
             double newValue = Properties.Settings.Default.SizeSeries + SliderSeries.TickFrequency;
