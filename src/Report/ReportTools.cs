@@ -53,10 +53,10 @@ namespace SolriLix.Report
             Doc.Save(FullPath);
 
             // Enregistrement dans le dossier mensuel
-            string FullPath2 = GetPath(DateTime.Now);
-            Directory.CreateDirectory(Path.GetDirectoryName(FullPath2));
+            string MonthlyPath = GetPath(DateTime.Now);
+            Directory.CreateDirectory(Path.GetDirectoryName(MonthlyPath));
             // The monthly file is overwritten, so the last update in a month wins.
-            File.Copy(FullPath, FullPath2, true);
+            File.Copy(FullPath, MonthlyPath, true);
 
             RatingsTools.ClearUndo();
         }
