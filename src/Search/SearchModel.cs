@@ -190,13 +190,13 @@ namespace SolriLix.Search
             {
                 if (tagsUser.Count > 0)
                 {
-                    string t1 = e.Tags;
+                    string entryTags = e.Tags;
                     foreach (string t in tagsUser)
                     {
                         // A tag matches anywhere inside e.Tags, including as part of a longer tag.
                         // With AND, every selected tag must be found; an empty selection passes
                         // every entry.
-                        if (t1.IndexOf(t) < 0)
+                        if (entryTags.IndexOf(t) < 0)
                         {
                             return false;
                         }
@@ -209,11 +209,11 @@ namespace SolriLix.Search
                 if (tagsUser.Count > 0)
                 {
 
-                    string t1 = e.Tags;
+                    string entryTags = e.Tags;
                     bool isFound = false;
                     foreach (string t in tagsUser)
                     {
-                        if (t1.IndexOf(t) >= 0)
+                        if (entryTags.IndexOf(t) >= 0)
                         {
                             isFound = true;
                             break;
