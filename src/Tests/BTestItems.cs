@@ -4,9 +4,9 @@ using System.Windows;
 namespace SolriLix.Tests {
 
 	public class BChoice {
-		public BChoice(string Text, int Rank, int CorrectChoice) {
+		public BChoice(string Text, int Choice, int CorrectChoice) {
 			this.Text = Text;
-			this.Choice = Rank;
+			this.Choice = Choice;
 			this.CorrectChoice = CorrectChoice;
 		}
 		public string Text { get; set; }

@@ -160,9 +160,9 @@ namespace SolriLix.Tests
             return (m_posDummy + (m_countDummies % 23 == 0 ? 24 : 23)) % m_countDummies;
         }
 
-        private void Add(string text, int index, int correctChoice)
+        private void Add(string text, int choice, int correctChoice)
         {
-            ListChoices.Add(new BChoice(text, index, correctChoice));
+            ListChoices.Add(new BChoice(text, choice, correctChoice));
         }
 
 
