@@ -31,15 +31,15 @@ namespace SolriLix.Tests {
 
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture) {
 			int boxKind = (int)value;
-			var isPU = parameter as String == "Unknown";
-			var isPR = parameter as String == "Review";
+			var isUnknown = parameter as String == "Unknown";
+			var isReview = parameter as String == "Review";
 			// Kinds below 6 are shown only when no parameter is given. Kind 6 needs "Unknown" and
 			// kind 7 needs "Review"; every other combination is collapsed.
 			if (boxKind < 6 && parameter == null) {
 				return Visibility.Visible;
-			} else if (boxKind == 6 && isPU) {
+			} else if (boxKind == 6 && isUnknown) {
 				return Visibility.Visible;
-			} else if (boxKind == 7 && isPR) {
+			} else if (boxKind == 7 && isReview) {
 				return Visibility.Visible;
 			} else {
 				return Visibility.Collapsed;
