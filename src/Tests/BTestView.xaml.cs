@@ -47,9 +47,8 @@ namespace SolriLix.Tests
             // Reads the list's selected item; a release with no row selected is ignored.
             if (!(ListChoices.SelectedItem is BChoice selected))
                 return;
-            int choice = selected.Choice;
 
-            await CheckAnswerAsync(choice);
+            await CheckAnswerAsync(selected.Choice);
         }
 
         private async Task CheckAnswerAsync(int choice)

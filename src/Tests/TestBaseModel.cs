@@ -171,8 +171,7 @@ namespace SolriLix.Tests
 
 			m_listRaw = new List<TestEntry>();
 
-			int HskLevel = Properties.Settings.Default.TestHskLevel;
-			GetListByLevel(HskLevel);
+			GetListByLevel(Properties.Settings.Default.TestHskLevel);
 		}
 
 		/// <summary>
@@ -383,8 +382,7 @@ namespace SolriLix.Tests
 				{
 					var idx = Convert.ToInt32(strId, 16);
 					IndexEntry ie = new IndexEntry();
-					var OK = App.B.GetIndexEntry(idx, ie);
-					if (OK)
+					if (App.B.GetIndexEntry(idx, ie))
 					{
 						if (result != null)
 						{
@@ -416,8 +414,7 @@ namespace SolriLix.Tests
 				{
 					var idx = Convert.ToInt32(strId, 16);
 					IndexEntry ie = new IndexEntry();
-					var OK = App.B.GetIndexEntry(idx, ie);
-					if (OK)
+					if (App.B.GetIndexEntry(idx, ie))
 					{
 						if (result != null)
 						{
