@@ -28,10 +28,9 @@ namespace SolriLix.Report
             DateTime Time = DateTime.Now.AddMonths(-12);
             for (int i = 0; i <= 12; i++)
             {
-                string p = ReportTools.GetPath(Time);
                 // A month with no snapshot file keeps zero scores, because UpdateEntry returns
                 // early.
-                EntryMonth entry = EntryMonth.Create(Level, Time, p, IsGrade);
+                EntryMonth entry = EntryMonth.Create(Level, Time, ReportTools.GetPath(Time), IsGrade);
                 Months.Add(entry);
                 Time = Time.AddMonths(1);
             }

@@ -66,9 +66,8 @@ namespace SolriLix.Search
     private void SearchText_TextChanged(object sender = null, TextChangedEventArgs e = null)
     {
       Model.UpdateSearchText(SearchText.Text);
-      var settings = Properties.Settings.Default;
       // The text is stored in the settings on each keystroke, not only when a search runs.
-      settings.SearchText = SearchText.Text;
+      Properties.Settings.Default.SearchText = SearchText.Text;
     }
 
     /// <summary>
