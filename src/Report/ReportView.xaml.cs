@@ -33,9 +33,9 @@ namespace SolriLix.Report
         {
             ReportList.Clear();
             // Levels 1 to 6 are fixed here and in ReportTools.UpdateScores.
-            for (int l = 1; l <= 6; l++)
+            for (int level = 1; level <= 6; level++)
             {
-                EntryReport report = EntryReport.Create(l, true);
+                EntryReport report = EntryReport.Create(level, true);
                 ReportList.Add(report);
             }
             ReportListBox.Items.Refresh();
