@@ -92,11 +92,11 @@ namespace SolriLix.Report
             m_nYellow = 0;
             m_nRed = 0;
 
-            HashSet<string> s = (App.B as ITestDictionary).GetListHsk(Level, isTraditional);
+            HashSet<string> levelWords = (App.B as ITestDictionary).GetListHsk(Level, isTraditional);
             // The count is held as a double so the division below is not integer division. For 3
             // known words out of 150, Green = 2.
-            double nEntries = s.Count;
-            foreach (string w in s)
+            double nEntries = levelWords.Count;
+            foreach (string w in levelWords)
                 if (App.B.GetIdEntriesMain(w) != null && App.DicScores.ContainsKey(w))
                 {
                     switch (App.DicScores[w].S)
@@ -124,13 +124,13 @@ namespace SolriLix.Report
             m_nYellow = 0;
             m_nRed = 0;
 
-            HashSet<string> s = (App.B as ITestDictionary).GetListHsk(Level, isTraditional);
-            double nEntries = s.Count;
+            HashSet<string> levelWords = (App.B as ITestDictionary).GetListHsk(Level, isTraditional);
+            double nEntries = levelWords.Count;
             foreach (var word in from XElement result in docWords.Descendants("w")
                                  select result)
             {
                 string Entry = word.Attribute("w").Value;
-                if (!s.Contains(Entry) || App.B.GetIdEntriesMain(Entry) == null)
+                if (!levelWords.Contains(Entry) || App.B.GetIdEntriesMain(Entry) == null)
                     continue;
 
                 switch (word.Attribute("s").Value)
