@@ -551,12 +551,12 @@ namespace SolriLix
 
             for (int h = 0x3400; h <= 0x9FA5; h++)
             {
-                // The % of a positive product keeps nh within 0..27778. The largest product,
+                // The % of a positive product keeps idRecord within 0..27778. The largest product,
                 // 0x9FA5 * 12853 = 525,289,257, stays below int.MaxValue, so it never overflows.
                 // The loop runs 27,558 times.
-                int nh = h*12853%27779;
+                int idRecord = h*12853%27779;
 
-                WiegerReader.Read(nh);
+                WiegerReader.Read(idRecord);
             }
         }
 
