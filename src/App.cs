@@ -539,8 +539,6 @@ namespace SolriLix
 
         public void ReadFileWieger()
         {
-            var assembly = GetType().Assembly;
-
             WiegerReader = IndexedReader.Create
                 (
                     GetDirData() + "\\shared",
