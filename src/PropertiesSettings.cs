@@ -83,9 +83,9 @@ namespace SolriLix
         public static bool ToggleIsExpanded(string id)
         {
             // Returns the new state so callers can update the view without reading it again.
-            var a = !IsExpanded(id);
-            SetIsExpanded(id, a);
-            return a;
+            var isExpanded = !IsExpanded(id);
+            SetIsExpanded(id, isExpanded);
+            return isExpanded;
         }
     }
 }
