@@ -18,9 +18,9 @@ namespace SolriLix.Controls
         /// <summary>
         /// Shows the traditional form, and the simplified one after it when it differs.
         /// </summary>
-        public void Update(string t, string s)
+        public void Update(string traditional, string simplified)
         {
-            Word.Text = (t == s || s == null) ? t : t + " (" + s + ")";
+            Word.Text = (traditional == simplified || simplified == null) ? traditional : traditional + " (" + simplified + ")";
         }
 
         async void Back_Click(object sender, RoutedEventArgs e)
