@@ -377,22 +377,22 @@ namespace SolriLix
         ChineseDictionary AddDictionary
             (
                 string key,
-                IChineseDictionary x
+                IChineseDictionary dictionary
             )
         {
-            var dx = new ChineseDictionary
+            var cd = new ChineseDictionary
                 (
                     key,
-                    x
+                    dictionary
                 );
             
             // The dictionary is registered before Open is called, so it stays in the map even when
             // it does not end up opened. UpdateDictionaries filters on IsOpened later.
-            ChineseDictionaries[key] = dx;
+            ChineseDictionaries[key] = cd;
 
-            dx.Open();
+            cd.Open();
 
-            return dx;
+            return cd;
         }
 
         private bool CheckActiveDictionaries()
