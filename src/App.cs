@@ -582,14 +582,14 @@ namespace SolriLix
 
                     // Only the first character before the tab is used as the key. Each line needs
                     // a tab and a non-empty key, and this file has no comment lines.
-                    char x = line.Substring(0, pos)[0];
+                    char c = line.Substring(0, pos)[0];
 
                     // Get the definition
 
                     string def = line.Substring(pos + 1);
                     
                     // A repeated character overwrites the earlier definition.
-                    DictKangxi[x] = def;
+                    DictKangxi[c] = def;
                 }
             }
         }
