@@ -676,7 +676,7 @@ namespace SolriLix
 
                     // Get the active dictionaries
 
-                    var ad = Settings.Default.ActiveDictionaries.Replace(';', ' ');
+                    var activeDictionaries = Settings.Default.ActiveDictionaries.Replace(';', ' ');
 
                     // User-Agent
 
@@ -687,7 +687,7 @@ namespace SolriLix
                             + " (" + langStats + ", "
                             + "c" + ":" + drive_hash + ", "
                             + "w" + ":" + osVersion + ", "
-                            + "d" + ":" + ad
+                            + "d" + ":" + activeDictionaries
                             + ")"
                     );
 
