@@ -100,13 +100,13 @@ namespace SolriLix
                 {
                     // An empty separator list splits on whitespace, matching the spaces written by
                     // SaveCustomColors.
-                    var arr = Properties.Settings.Default.CustomColors.Split(new char[] { });
-                    var arri = new int[arr.Length];
-                    for (int i = 0; i < arr.Length; i++)
+                    var values = Properties.Settings.Default.CustomColors.Split(new char[] { });
+                    var customColors = new int[values.Length];
+                    for (int i = 0; i < values.Length; i++)
                     {
-                        arri[i] = int.Parse(arr[i]);
+                        customColors[i] = int.Parse(values[i]);
                     }
-                    colorDialog.CustomColors = arri;
+                    colorDialog.CustomColors = customColors;
                 }
             }
             catch
@@ -127,12 +127,12 @@ namespace SolriLix
         /// </summary>
         private static void SaveCustomColors(ColorDialog colorDialog)
         {
-            var arri = colorDialog.CustomColors;
+            var customColors = colorDialog.CustomColors;
             var sb = new StringBuilder();
-            for (int i = 0; i < arri.Length; i++)
+            for (int i = 0; i < customColors.Length; i++)
             {
-                sb.Append(arri[i]);
-                if (i < arri.Length - 1)
+                sb.Append(customColors[i]);
+                if (i < customColors.Length - 1)
                     sb.Append(" ");
             }
             Properties.Settings.Default.CustomColors = sb.ToString();
