@@ -91,13 +91,13 @@ namespace SolriLix.Tests
         [InlineData(false)]
         public void ChineseDictionary_OpensItsDictionary_AndStaysUnopenedWhenOpenThrows(bool opens)
         {
-            var x = DispatchProxy.Create<IChineseDictionary, FakeDictionary>();
-            ((FakeDictionary)(object)x).Opens = opens;
-            var dictionary = new ChineseDictionary("cfacil", x);
+            var fake = DispatchProxy.Create<IChineseDictionary, FakeDictionary>();
+            ((FakeDictionary)(object)fake).Opens = opens;
+            var dictionary = new ChineseDictionary("cfacil", fake);
 
             Assert.Equal(opens, dictionary.Open());
             Assert.Equal(opens, dictionary.IsOpened);
-            Assert.Same(x, dictionary.Dictionary);
+            Assert.Same(fake, dictionary.Dictionary);
         }
 
         public class FakeDictionary : DispatchProxy
