@@ -1048,9 +1048,7 @@ namespace SolriLix
             if (tab == null)
                 return;
 
-            var selection = tab.SelectedItem;
-
-            var tabItem   = selection as ParseTabItem;
+            var tabItem = tab.SelectedItem as ParseTabItem;
 
             if (tabItem == null)
                 return; // Error
@@ -1073,9 +1071,7 @@ namespace SolriLix
             if (tab == null)
                 return;
 
-            var selection = tab.SelectedItem;
-
-            var tabItem   = selection as ParseTabItem;
+            var tabItem   = tab.SelectedItem as ParseTabItem;
 
             if (tabItem == null)
                 return; // Error
