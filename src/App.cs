@@ -377,22 +377,22 @@ namespace SolriLix
         ChineseDictionary AddDictionary
             (
                 string key,
-                IChineseDictionary x
+                IChineseDictionary dictionary
             )
         {
-            var dx = new ChineseDictionary
+            var cd = new ChineseDictionary
                 (
                     key,
-                    x
+                    dictionary
                 );
             
             // The dictionary is registered before Open is called, so it stays in the map even when
             // it does not end up opened. UpdateDictionaries filters on IsOpened later.
-            ChineseDictionaries[key] = dx;
+            ChineseDictionaries[key] = cd;
 
-            dx.Open();
+            cd.Open();
 
-            return dx;
+            return cd;
         }
 
         private bool CheckActiveDictionaries()
@@ -539,8 +539,6 @@ namespace SolriLix
 
         public void ReadFileWieger()
         {
-            var assembly = GetType().Assembly;
-
             WiegerReader = IndexedReader.Create
                 (
                     GetDirData() + "\\shared",
@@ -551,12 +549,12 @@ namespace SolriLix
 
             for (int h = 0x3400; h <= 0x9FA5; h++)
             {
-                // The % of a positive product keeps nh within 0..27778. The largest product,
+                // The % of a positive product keeps idRecord within 0..27778. The largest product,
                 // 0x9FA5 * 12853 = 525,289,257, stays below int.MaxValue, so it never overflows.
                 // The loop runs 27,558 times.
-                int nh = h*12853%27779;
+                int idRecord = h*12853%27779;
 
-                WiegerReader.Read(nh);
+                WiegerReader.Read(idRecord);
             }
         }
 
@@ -584,14 +582,14 @@ namespace SolriLix
 
                     // Only the first character before the tab is used as the key. Each line needs
                     // a tab and a non-empty key, and this file has no comment lines.
-                    char x = line.Substring(0, pos)[0];
+                    char c = line.Substring(0, pos)[0];
 
                     // Get the definition
 
                     string def = line.Substring(pos + 1);
                     
                     // A repeated character overwrites the earlier definition.
-                    DictKangxi[x] = def;
+                    DictKangxi[c] = def;
                 }
             }
         }
@@ -678,7 +676,7 @@ namespace SolriLix
 
                     // Get the active dictionaries
 
-                    var ad = Settings.Default.ActiveDictionaries.Replace(';', ' ');
+                    var activeDictionaries = Settings.Default.ActiveDictionaries.Replace(';', ' ');
 
                     // User-Agent
 
@@ -689,7 +687,7 @@ namespace SolriLix
                             + " (" + langStats + ", "
                             + "c" + ":" + drive_hash + ", "
                             + "w" + ":" + osVersion + ", "
-                            + "d" + ":" + ad
+                            + "d" + ":" + activeDictionaries
                             + ")"
                     );
 
@@ -1050,9 +1048,7 @@ namespace SolriLix
             if (tab == null)
                 return;
 
-            var selection = tab.SelectedItem;
-
-            var tabItem   = selection as ParseTabItem;
+            var tabItem = tab.SelectedItem as ParseTabItem;
 
             if (tabItem == null)
                 return; // Error
@@ -1075,9 +1071,7 @@ namespace SolriLix
             if (tab == null)
                 return;
 
-            var selection = tab.SelectedItem;
-
-            var tabItem   = selection as ParseTabItem;
+            var tabItem   = tab.SelectedItem as ParseTabItem;
 
             if (tabItem == null)
                 return; // Error
