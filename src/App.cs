@@ -1071,7 +1071,7 @@ namespace SolriLix
             if (tab == null)
                 return;
 
-            var tabItem   = tab.SelectedItem as ParseTabItem;
+            var tabItem = tab.SelectedItem as ParseTabItem;
 
             if (tabItem == null)
                 return; // Error
